@@ -1,0 +1,17 @@
+using UnityEngine;
+using strange.extensions.signal.impl;
+using strange.extensions.mediation.api;
+using UnityEngine.UI;
+
+namespace TabTale.Zenmenia
+{
+	/// <summary>
+	/// Signal with no arguments; the spelling is kept as it stands because other code refers to it
+	/// by this name.
+	/// </summary>
+	public class GoldFlyToTargetSingnal:Signal
+	{
+		
+	}
+	
+}
