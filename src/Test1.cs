@@ -27,23 +27,23 @@ public class Test1 : MonoBehaviour
             "text"
             });
 
-            // Values carry their own single quotes because they go into the SQL as literals.
+            // Values go into the SQL as parameters, so they carry no quotes of their own.
             dbHelper.InsertInto("testTable", new string[]
                 {
-                 "'001'",
-                 "'111111'"
+                 "001",
+                 "111111"
                 } );
             dbHelper.InsertInto("testTable", new string[]
                 {
-                 "'002'",
-                 "'222222'"
+                 "002",
+                 "222222"
                 } );
         }
         else 
         {
             // Second run renames row '001' to '001_001'; later runs match no row and change
             // nothing.
-            dbHelper.UpdateInto("testTable", new string[] { "test_config_id", "test_config_data" }, new string[] {"'001_001'","'111111_001'"}, "test_config_id", "'001'");
+            dbHelper.UpdateInto("testTable", new string[] { "test_config_id", "test_config_data" }, new string[] {"001_001","111111_001"}, "test_config_id", "001");
         }
 
         dbHelper.CloseSqlConnection();

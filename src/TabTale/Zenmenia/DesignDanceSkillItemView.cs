@@ -2,9 +2,7 @@ using UnityEngine;
 using strange.extensions.signal.impl;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using strange.extensions.injector.api;
 using UnityEngine.EventSystems;
-using P31RestKit;
 using strange.extensions.mediation.impl;
 
 #pragma warning disable 429

@@ -1,10 +1,8 @@
 using strange.extensions.mediation.impl;
 using UnityEngine;
 using System.Collections;
-using strange.extensions.injector.api;
 using strange.extensions.signal.impl;
 using UnityEngine.UI;
-using strange.extensions.context.api;
 
 namespace TabTale.Zenmenia
 {

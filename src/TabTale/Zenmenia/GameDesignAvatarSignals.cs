@@ -5,7 +5,6 @@ using strange.extensions.command.impl;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using TabTale;
-using HutongGames.PlayMaker;
 
 
 namespace TabTale.Zenmenia
@@ -87,7 +86,7 @@ namespace TabTale.Zenmenia
 		}
 	}
 
-	public class GameDesignDressSignal : Signal<GameCharacterTypes,GameCharacterController>
+	public class GameDesignDressSignal : Signal<GameCharacterTypes,GameCharacterController,bool>
 	{
 
 	}
@@ -271,6 +270,14 @@ namespace TabTale.Zenmenia
 	public class GameDesignSkinColorByColorSignal : Signal<GameCharacterTypes,GameCharacterController>
 	{
 		
+	}
+
+	public class GameDesignFaceliftSignal : Signal<GameCharacterTypes,GameCharacterController>
+	{
+	}
+
+	public class GameDesignSkinColorByTextureSignal : Signal<GameCharacterTypes,GameCharacterController>
+	{
 	}
 
 	public class GameDesignCharacterFinishedSignal : Signal

@@ -1,9 +1,7 @@
 using UnityEngine;
 using strange.extensions.signal.impl;
-using strange.extensions.context.api;
 using strange.extensions.command.impl;
 using System.Diagnostics.Contracts;
-using Debug = TabTale.Debug;
 
 namespace TabTale.Zenmenia
 {

@@ -4,15 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using strange.extensions.command.api;
 using strange.extensions.command.impl;
-using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using strange.extensions.pool.api;
-using strange.extensions.pool.impl;
 using strange.extensions.signal.impl;
 using TabTale;
-using P31;
 
 namespace TabTale.Zenmenia
 {

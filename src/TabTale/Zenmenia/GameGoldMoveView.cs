@@ -1,12 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using strange.extensions.command.api;
 using strange.extensions.command.impl;
-using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using strange.extensions.pool.api;
-using strange.extensions.pool.impl;
 using TabTale;
 
 namespace TabTale.Zenmenia

@@ -1,11 +1,7 @@
 using UnityEngine;
 using TabTale;
-using strange.extensions.command.api;
 using strange.extensions.command.impl;
-using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using strange.extensions.pool.api;
-using strange.extensions.pool.impl;
 using strange.extensions.signal.impl;
 
 namespace TabTale.Zenmenia{

@@ -3,25 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Kampai.UI.View;
-using strange.examples.strangerocks.dependencies;
-using Kampai.Game;
 using strange.extensions.signal.impl;
-using Kampai.Main;
-using Kampai.Common;
-using strange.extensions.injector.api;
-using strange.extensions.context.api;
 using strange.extensions.command.impl;
-using strange.extensions.command.api;
-using strange.extensions.mediation.api;
-using strange.extensions.implicitBind.api;
-using strange.extensions.pool.api;
-using strange.extensions.sequencer.api;
 using System.Linq.Expressions;
-using Kampai.UI;
 using strange.extensions.context.impl;
 using UnityEngine.UI;
-using Kampai.Util;
 
 
 namespace TabTale.Zenmenia

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using UnityEngine.UI;
-using strange.extensions.sequencer.api;
 using System.Collections.Generic;
 
 namespace TabTale.Zenmenia

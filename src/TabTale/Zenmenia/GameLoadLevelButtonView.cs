@@ -1,4 +1,3 @@
-using strange.extensions.mediation.api;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using UnityEngine.EventSystems;

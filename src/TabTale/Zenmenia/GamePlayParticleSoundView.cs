@@ -1,9 +1,8 @@
 using UnityEngine;
-using strange.extensions.mediation.api;
 
 namespace TabTale.Zenmenia
 {
-    public class GamePlayParticleSoundView : MonoBehaviour
+    public class GamePlayParticleSoundView : GameView
     {
         [Inject]
         public SoundManager soundManager { get; set; }

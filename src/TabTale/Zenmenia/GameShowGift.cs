@@ -1,5 +1,4 @@
 using UnityEngine;
-using strange.extensions.mediation.api;
 using UnityEngine.SceneManagement;
 
 namespace TabTale.Zenmenia
@@ -91,7 +90,7 @@ namespace TabTale.Zenmenia
                     // GameCharacterController, otherwise this throws.
                     gameController = GameObject.Find("MainCharacter").GetComponent<GameCharacterController>();
                     gameData.CurSceneScore = gameController.GetDressScore();
-                    if (recordStateModel.flowStatus != LastFlowItemCompleteStatus.GotSocialML)
+                    if (recordStateModel.flowStatus != FlowStatus.GotSocialML)
                     {
                         // Without the GotSocialML flow status the dress score is fixed at 160 and
                         // the computed score is thrown away.

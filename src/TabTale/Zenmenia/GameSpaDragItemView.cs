@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using strange.extensions.injector;
 using strange.extensions.signal.impl;
 using System.Linq;
 using TabTale;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using strange.extensions.injector;
 using strange.extensions.signal.impl;
 using TabTale;
 

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;
-using strange.extensions.injector;
 using strange.extensions.signal.impl;
 using System.Linq;
 using TabTale;

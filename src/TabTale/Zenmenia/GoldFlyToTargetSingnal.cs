@@ -1,6 +1,5 @@
 using UnityEngine;
 using strange.extensions.signal.impl;
-using strange.extensions.mediation.api;
 using UnityEngine.UI;
 
 namespace TabTale.Zenmenia

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using strange.extensions.mediation.impl;
-using strange.extensions.injector.api;
 
 namespace TabTale.Zenmenia
 {

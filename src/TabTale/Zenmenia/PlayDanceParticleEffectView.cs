@@ -5,7 +5,6 @@ namespace TabTale.Zenmenia
     using TabTale;
     using UnityEngine;
     using UnityEngine.UI;
-    using UnitySerializable;
 
     /// <summary>
     /// Plays a particle effect, plus an optional audio clip, when the selected dance step and item

@@ -5,7 +5,6 @@ namespace TabTale.Zenmenia
     using TabTale;
     using UnityEngine;
     using UnityEngine.UI;
-    using UnitySerializable;
 
     /// <summary>
     /// Shows a shadow when its item is selected, by scaling it from zero to one, and keeps the

@@ -3,7 +3,6 @@ namespace TabTale.Zenmenia
     using TabTale;
     using UnityEngine;
     using UnityEngine.UI;
-    using UnitySerializable;
 
     /// <summary>
     /// When the gift gold move finishes, moves the game on to the replay popup step.

@@ -7,7 +7,6 @@ namespace TabTale.Zenmenia
     using TabTale;
     using UnityEngine;
     using UnityEngine.UI;
-    using UnitySerializable;
 
     /// <summary>
     /// Spawns falling roses along random splines while the rose signal is active.

@@ -1,0 +1,96 @@
+using System;
+using strange.extensions.signal.impl;
+using TabTale.Publishing;
+using UnityEngine;
+
+namespace TabTale.Zenmenia
+{
+	/// <summary>
+	/// The game's service on the root object: input and transition flags, scene locks, the daily
+	/// timer, the rate-us and interstitial checks, and the coroutines commands run on it.
+	/// </summary>
+	public class GameMainController : MonoBehaviour
+	{
+		[Inject]
+		public GameData gameData { get; set; }
+
+		[Inject]
+		public GameRecordStateModel recordStateModel { get; set; }
+
+		[Inject]
+		public InventoryStateModel inventoryStateModel { get; set; }
+
+		// A closed interstitial starts the pause before the next one.
+		[Inject]
+		public LocationClosedSignal locationClosedSignal
+		{
+			set { value.AddListener(OnLocationClosed); }
+		}
+
+		public bool isCanDrag = true;
+		// Cleared while a scene transition runs.
+		public bool SceneTranstionFinished = true;
+		// Set by a listener of SceneEndSignl to hold the scene switch until it clears it.
+		public bool DelaySceneEndSignal;
+		// Whether the pointer is on a UI element, as the event system reports it (set by the host).
+		public bool IsUGUITouched;
+		public Signal<GameSceneId> SceneEndSignl = new Signal<GameSceneId>();
+
+		// Play areas whose return to the map makes the rate-us prompt due (with GameData's flag).
+		private const int RateusSceneCount = 2;
+		// Game seconds between two interstitials.
+		private const float InterstitialPause = 30f;
+		private float mLastInterstitialTime = -1f;
+
+		public bool canShowRateus
+		{
+			get { return gameData.isCanShowRateUs && gameData.RateusSceneList.Count >= RateusSceneCount; }
+		}
+
+		public bool shouldShowInsterstitial
+		{
+			get { return mLastInterstitialTime < 0f || Time.time - mLastInterstitialTime >= InterstitialPause; }
+		}
+
+		// Time left until the next local midnight.
+		public TimeSpan dailyRemaining
+		{
+			get { return DateTime.Today.AddDays(1) - DateTime.Now; }
+		}
+
+		public bool getCurSceneLock
+		{
+			get { return GetSceneIsLocked(gameData.currentSceneId); }
+		}
+
+		public bool GetSceneIsLocked(GameSceneId pId)
+		{
+			switch (pId)
+			{
+				case GameSceneId.HairSalon:
+					return !IsBought(GameProductId.HairSalon);
+				case GameSceneId.Spa:
+					return !IsBought(GameProductId.Spa);
+				case GameSceneId.CoverShoot:
+					return !IsBought(GameProductId.Photo);
+				case GameSceneId.Show:
+					return !(IsBought(GameProductId.DanceAccess) || recordStateModel.currentStar >= recordStateModel.maxStar);
+				case GameSceneId.Restaurant:
+					return dailyRemaining.TotalSeconds > 0;
+				default:
+					return false;
+			}
+		}
+
+		private bool IsBought(GameProductId pId)
+		{
+			return inventoryStateModel.HasItem(gameData.GetProductBundleIdentifier(pId));
+		}
+
+		private void OnLocationClosed(LocationResult pResult)
+		{
+			if (pResult.location == ApplicationLocation.Interstitial || pResult.location == ApplicationLocation.SceneTransitions)
+				mLastInterstitialTime = Time.time;
+		}
+	}
+}
