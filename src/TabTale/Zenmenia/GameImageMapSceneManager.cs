@@ -466,6 +466,8 @@ namespace TabTale.Zenmenia
 
 		void PhoneControl(GameSceneId gameSceneID, PhoneMsgType msgType)
 		{
+			// The pop-up reports None when closed without Go; CoverPage stands for that below.
+			if(gameSceneID == GameSceneId.None) gameSceneID = GameSceneId.CoverPage;
 			switch(msgType)
 			{
 			case PhoneMsgType.FirstPlay:
@@ -504,8 +506,8 @@ namespace TabTale.Zenmenia
 				}
 			}
 
-			// A rating prompt is shown only when returning to the cover page with no pending
-			// message.
+			// A rating prompt is shown only when a message is closed without Go and no other is
+			// pending.
 			if(gameSceneID == GameSceneId.CoverPage && !gameData.hasMsg && mainCtrl.canShowRateus)
 			{
 				this.gameShowRateUsSignal.Dispatch();

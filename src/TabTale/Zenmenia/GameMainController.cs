@@ -52,10 +52,13 @@ namespace TabTale.Zenmenia
 			get { return mLastInterstitialTime < 0f || Time.time - mLastInterstitialTime >= InterstitialPause; }
 		}
 
-		// Time left until the next local midnight.
+		// Game time at which the daily wait ends: the next local midnight, counted from start.
+		public float dailyEndTime = Time.time + (float)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds;
+
+		// Time left until dailyEndTime; it runs out once, so Restaurant then stays open.
 		public TimeSpan dailyRemaining
 		{
-			get { return DateTime.Today.AddDays(1) - DateTime.Now; }
+			get { return TimeSpan.FromSeconds(dailyEndTime - Time.time); }
 		}
 
 		public bool getCurSceneLock

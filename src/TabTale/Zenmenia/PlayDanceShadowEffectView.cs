@@ -100,6 +100,8 @@ namespace TabTale.Zenmenia
                 this.gameData.curRecordVideoData.danceEffectData += recordDanceItemInfo;
             }
             InitFollowParent();
+            // The shadow hides again after its work time.
+            this.Invoke("StopEffect", this.workTime);
         }
 
         private Transform girlPar;
