@@ -219,10 +219,8 @@ public class ClinicDressJobsTests
         var anim = ch.GetComponent<Animation>();
         Assert.Contains(new[] { "basic_standby", "cloth_manyi", "cloth_bumanyi" }, n => anim.IsPlaying(n));
 
-        // Leaving: the transition holds the scene switch (as a scene-end listener may) while the picture is taken.
+        // Leaving: the picture is taken while the next scene loads.
         Kit.Prefab("UI Scene Transition");
-        var mainCtrl = Kit.Root.GetComponent<GameMainController>();
-        mainCtrl.DelaySceneEndSignal = true;
         Kit.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Nail);
         Engine.Run(0.2f);
         var record = Kit.Get<GameRecordStateModel>();
@@ -231,9 +229,6 @@ public class ClinicDressJobsTests
         var load = plugin.ProcessDownloadImage(picture, t => saved = t);
         while (load.MoveNext()) { }
         Assert.Equal(512, saved.width);
-
-        mainCtrl.DelaySceneEndSignal = false;
-        Engine.Run(0.2f);
         Assert.True(view == null);
         var data = Kit.Get<GameData>();
         Assert.Equal(new[] { GameSceneId.Dress }, data.sceneIdList);   // the first entry ended the first step

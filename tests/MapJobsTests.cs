@@ -265,7 +265,7 @@ public class MapJobsTests
         Assert.Equal(GameSceneId.Dress, ended);
         Assert.False(ctrl.SceneTranstionFinished);
         load.Dispatch(GameSceneId.Spa);
-        Engine.Step();
+        Engine.Run(2 * Engine.FrameTime);
         Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
         Assert.NotNull(GameObject.Find("UI Scene Transition(Clone)"));
         Engine.Run(0.8f);

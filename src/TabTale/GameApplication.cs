@@ -43,7 +43,8 @@ namespace TabTale
 			// Hooked again on every switch so exactly one handler listens to the engine.
 			UnitySceneManager.sceneLoaded -= OnSceneLoaded;
 			UnitySceneManager.sceneLoaded += OnSceneLoaded;
-			UnitySceneManager.LoadScene(sceneName);
+			// Loaded asynchronously, so the leaving scene finishes what it started this frame.
+			UnitySceneManager.LoadSceneAsync(sceneName);
 		}
 
 		private void OnSceneLoaded(Scene pScene, LoadSceneMode pMode)

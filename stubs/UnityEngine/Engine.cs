@@ -29,6 +29,7 @@ namespace UnityEngine
 		internal static Dictionary<string, Object> sResources = new Dictionary<string, Object>();
 		internal static Dictionary<string, Action> sScenes = new Dictionary<string, Action>();
 		internal static string sPendingScene;
+		internal static int sPendingFrames;
 		internal static string sActiveScene = "Main";
 		internal static HashSet<KeyCode> sKeysPending = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> sKeysDown = new HashSet<KeyCode>();
@@ -69,7 +70,7 @@ namespace UnityEngine
 			sFrame++;
 			sKeysDown = new HashSet<KeyCode>(sKeysPending);
 			sKeysPending.Clear();
-			if (sPendingScene != null) LoadScene();
+			if (sPendingScene != null && sPendingFrames-- <= 0) LoadScene();
 
 			foreach (MonoBehaviour b in sBehaviours.ToArray())
 			{

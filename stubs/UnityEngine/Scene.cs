@@ -14,8 +14,13 @@ namespace UnityEngine.SceneManagement
 	{
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-		// Loads at the start of the next frame (Engine.Step).
-		public static void LoadScene(string sceneName) { Engine.sPendingScene = sceneName; }
+		// Loads in the background: the current scene runs one more whole frame before the switch.
+		public static AsyncOperation LoadSceneAsync(string sceneName)
+		{
+			Engine.sPendingScene = sceneName;
+			Engine.sPendingFrames = 1;
+			return new AsyncOperation();
+		}
 
 		public static Scene GetActiveScene() { return new Scene { name = Engine.sActiveScene }; }
 
