@@ -66,12 +66,13 @@ public class MakeupSpaJobsTests
         var ads = Heard<RequestRewardedAdsSignal>((s, add) => s.AddListener(d => add(d.key)));
         ch.RequestNewClothByDesign("makeup_lipstick_item_001", false);
         Engine.Step();
+        foreach (string id in new[] { "makeup_lipstick_item_002", "makeup_blush_item_002", "makeup_lipstick_item_001" })
+            Engine.AddResource("Icons/" + id, new Texture2D(64, 32));
 
         var locked = Item("makeup_lipstick_item_002"); var other = Item("makeup_blush_item_002"); var free = Item("makeup_lipstick_item_001");
         Assert.True(locked.mLockekObj.activeSelf && !locked.mGetFreeObj.activeSelf);
         Assert.False(free.mLockekObj.activeSelf || free.mGetFreeObj.activeSelf);
         Assert.Equal(new[] { "makeup_lipstick_item_002", "makeup_blush_item_002", "makeup_lipstick_item_001" }, asked.Select(a => a.targetAssetId));
-        foreach (CocoAssetData a in asked.ToArray()) { a.targetIcons.Add(new Texture2D(64, 32)); Kit.Get<ResultAssetIconSignal>().Dispatch(a); }
         Assert.Equal(new Vector2(64, 32), ((RectTransform)free.mTargetImage.transform).sizeDelta);
         Assert.Same(asked[2].targetIcons[0], free.mTargetImage.sprite.texture);
         Assert.True(free.mSelectObj.activeSelf && !locked.mSelectObj.activeSelf);
@@ -81,16 +82,20 @@ public class MakeupSpaJobsTests
         locked.OnPointerClick(new PointerEventData());        // locked, no video: the mini store
         Assert.NotNull(GameObject.Find("MiniStorePrefab(Clone)"));
 
-        ((RewardedAds)Kit.Get<IRewardedAds>()).SetReady(true);
+        RewardedAds rv = (RewardedAds)Kit.Get<IRewardedAds>();
+        rv.SetReady(true);
         Kit.Get<RequestRefreshButtonRvSignal>().Dispatch();
         Assert.True(locked.mGetFreeObj.activeSelf && other.mGetFreeObj.activeSelf && !locked.mLockekObj.activeSelf);
-        locked.OnPointerClick(new PointerEventData());
-        Assert.Equal(new[] { "makeup_lipstick_item_002" }, ads);
+        locked.OnPointerClick(new PointerEventData());        // the video pays nothing: still locked
+        Assert.True(locked.mGetFreeObj.activeSelf);
+        rv.SetReady(true, true);
+        locked.OnPointerClick(new PointerEventData());        // a paid video unlocks it
+        Assert.Equal(new[] { "makeup_lipstick_item_002", "makeup_lipstick_item_002" }, ads);
         Assert.Empty(stars);
-        ((RewardedAds)Kit.Get<IRewardedAds>()).SetReady(false);
-        Kit.Get<RewardedAdResultSignal>().Dispatch(true, new GameElementData(GameElementType.Item, "makeup_lipstick_item_002"));
         Assert.False(locked.mGetFreeObj.activeSelf || locked.mLockekObj.activeSelf);
-        Assert.True(other.mLockekObj.activeSelf && !other.mGetFreeObj.activeSelf);   // every button refreshed
+        rv.SetReady(false);
+        Kit.Get<RequestRefreshButtonRvSignal>().Dispatch();
+        Assert.True(other.mLockekObj.activeSelf && !locked.mLockekObj.activeSelf);
 
         locked.OnPointerClick(new PointerEventData());
         locked.OnPointerClick(new PointerEventData());

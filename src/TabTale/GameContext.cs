@@ -40,6 +40,8 @@ namespace TabTale
             commandBinder.Bind<GameDesignSkinColorByTextureSignal>().To<GameDesignSkinColorByTextureCommand>();
             commandBinder.Bind<GameForParentSignal>().To<GameForParentButtonCommand>();
             commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
+            commandBinder.Bind<RequestRewardedAdsSignal>().To<RequestRewardedAdsCommand>();
+            commandBinder.Bind<RequestAssetIconSignal>().To<RequestAssetIconCommand>();
         }
     }
 }
