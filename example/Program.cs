@@ -22,6 +22,8 @@ public static class Program
         foreach (string key in new[] { "MapBgMusic", "BuildingButtonClick", "CommonButtonClick" })
             Engine.AddResource("Sounds/" + key, new AudioClip { length = 2f });
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("Scene loaded: " + scene.name);
+        // The dress-up scene is not written: its builder makes a blank scene.
+        Engine.AddScene("Dressup", () => new GameObject("Dressup"));
 
         GameLoadLevelMapButtonView button = BuildMap();
         Engine.Run(3f);

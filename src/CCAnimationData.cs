@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Names one clip of the character's Animation; GameData's CA_* values are these.
 /// </summary>

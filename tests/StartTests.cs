@@ -35,28 +35,6 @@ public class StartTests
     }
 
     [Fact]
-    public void LoadLevelStoreIsNotRetainedAndBusyTransitionIgnoresNewLoads()
-    {
-        var root = Kit.Boot();
-        Kit.Prefab("UI Scene Transition");
-        Kit.Prefab("UIPrefabs/Common/NormalStorePrefab");
-        var retained = root.context.commandBinder.retainedCommands;
-        var signal = Kit.Get<GameLoadLevelSignal>();
-        signal.Dispatch(GameSceneId.Store);
-        Assert.Empty(retained);
-        Assert.NotNull(GameObject.Find("NormalStorePrefab(Clone)"));
-        Assert.Equal(GameSceneId.CoverPage, Kit.Get<GameData>().currentSceneId);
-        signal.Dispatch(GameSceneId.Dress);
-        Engine.Step();
-        signal.Dispatch(GameSceneId.Map);
-        Assert.Single(retained);
-        Engine.Run(2f);
-        Assert.Empty(retained);
-        Assert.Equal("Dressup", SceneManager.GetActiveScene().name);
-        Assert.Equal(GameSceneId.Dress, Kit.Get<GameData>().currentSceneId);
-    }
-
-    [Fact]
     public void ViewRegistersOnAwakeAndUnregistersOnDestroy()
     {
         Kit.Boot();

@@ -8,16 +8,14 @@ namespace TabTale
 	}
 
 	/// <summary>
-	/// What a rewarded ad unlocks: the kind of element and its id.
+	/// What a rewarded ad unlocks: the element's id (every element is an item).
 	/// </summary>
 	public class GameElementData
 	{
-		public GameElementType type;
 		public string key;
 
 		public GameElementData(GameElementType type, string key)
 		{
-			this.type = type;
 			this.key = key;
 		}
 	}

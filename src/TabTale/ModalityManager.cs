@@ -23,12 +23,11 @@ namespace TabTale
 	public class AppModalHandle : IModalHandle
 	{
 		public string prefabPath;
-		public IModalMaskType maskType;
 
+		// Every modal opens unmasked, so the mask type is not kept.
 		public AppModalHandle(string prefabPath, IModalMaskType maskType)
 		{
 			this.prefabPath = prefabPath;
-			this.maskType = maskType;
 		}
 
 		public GameObject Parent { get; set; }

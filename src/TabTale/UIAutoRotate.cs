@@ -3,15 +3,15 @@ using UnityEngine;
 namespace TabTale
 {
 	/// <summary>
-	/// Turns its object around z, speed degrees a second, while enabled.
+	/// Turns its object around z, 90 degrees a second, while enabled.
 	/// </summary>
 	public class UIAutoRotate : MonoBehaviour
 	{
-		public float speed = 90f;
+		private const float RotateSpeed = 90f;
 
 		void Update()
 		{
-			transform.Rotate(0f, 0f, speed * Time.deltaTime);
+			transform.Rotate(0f, 0f, RotateSpeed * Time.deltaTime);
 		}
 	}
 }

@@ -76,26 +76,16 @@ namespace strange.extensions.signal.impl
 
     public class Signal<T, U, V> : BaseSignal
     {
-        public void AddListener(Action<T, U, V> callback) { Add(callback); }
-        public void RemoveListener(Action<T, U, V> callback) { Remove(callback); }
-
         public void Dispatch(T type1, U type2, V type3)
         {
-            foreach (Action<T, U, V> listener in Listeners())
-                listener(type1, type2, type3);
             DispatchCommands(new[] { typeof(T), typeof(U), typeof(V) }, type1, type2, type3);
         }
     }
 
     public class Signal<T, U, V, W> : BaseSignal
     {
-        public void AddListener(Action<T, U, V, W> callback) { Add(callback); }
-        public void RemoveListener(Action<T, U, V, W> callback) { Remove(callback); }
-
         public void Dispatch(T type1, U type2, V type3, W type4)
         {
-            foreach (Action<T, U, V, W> listener in Listeners())
-                listener(type1, type2, type3, type4);
             DispatchCommands(new[] { typeof(T), typeof(U), typeof(V), typeof(W) }, type1, type2, type3, type4);
         }
     }

@@ -135,8 +135,6 @@ namespace UnityEngine
 	// Returns what the host added under a path (Engine.AddResource) when the type fits.
 	public static class Resources
 	{
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object o;
@@ -151,7 +149,7 @@ namespace UnityEngine
 		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
-	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
 
 	public static class Application
 	{
@@ -176,8 +174,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		Escape = 27, E = 101, Q = 113, W = 119
 	}
 
 	public static class Input
@@ -213,5 +210,5 @@ namespace UnityEngine
 		}
 	}
 
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum FontStyle { Normal, Bold }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !IsDead(o); }
 		public override bool Equals(object o) { return (o == null || o is Object) && this == (Object)o; }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -39,10 +38,8 @@ namespace UnityEngine
 			go.transform.root.gameObject.mKeep = true;
 		}
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
+		public static Object Instantiate(Object original) { return Engine.Clone(original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
 
 		// Copy for Instantiate of a plain asset (textures, materials, sprites).
 		internal virtual Object CloneAsset()
@@ -60,8 +57,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool mActiveSelf = true;
 		[NonSerialized] internal bool mAsset;
 		[NonSerialized] internal bool mKeep;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -217,7 +212,6 @@ namespace UnityEngine
 		public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
 
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }

@@ -9,8 +9,8 @@ namespace UnityEngine
 	public static class Engine
 	{
 		public const float FrameTime = 1f / 30f;
-		public static int ScreenWidth = 1024;
-		public static int ScreenHeight = 768;
+		internal const int ScreenWidth = 1024;
+		internal const int ScreenHeight = 768;
 		public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
 		public static readonly List<string> Logs = new List<string>();
 
@@ -37,7 +37,7 @@ namespace UnityEngine
 		static Dictionary<(Type, string, int), MethodInfo> sMethods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		// A fresh world: every object, resource, scene, key and log dropped without messages.
-		public static void Reset(int seed = 0)
+		public static void Reset()
 		{
 			foreach (GameObject go in sObjects)
 			{
@@ -58,9 +58,7 @@ namespace UnityEngine
 			sKeysDown.Clear();
 			Logs.Clear();
 			sFrame = 0;
-			Random.sRandom = new System.Random(seed);
-			ScreenWidth = 1024;
-			ScreenHeight = 768;
+			Random.sRandom = new System.Random(0);
 			Platform = RuntimePlatform.LinuxPlayer;
 			SceneManagement.SceneManager.Clear();
 		}
@@ -136,13 +134,8 @@ namespace UnityEngine
 			return go;
 		}
 
+		// Scenes are not written: the host gives a builder that makes a scene's objects when it loads.
 		public static void AddScene(string name, Action builder) { sScenes[name] = builder; }
-
-		public static void SendMessageToAll(string methodName, object arg)
-		{
-			foreach (MonoBehaviour b in sBehaviours.ToArray())
-				if (b.mAwoken && !b.mDestroyed && b.gameObject.IsLive && b.gameObject.activeInHierarchy) Send(b, methodName, arg);
-		}
 
 		static bool Runs(MonoBehaviour b) { return !b.mDestroyed && b.gameObject.IsLive && b.isActiveAndEnabled; }
 
@@ -311,7 +304,7 @@ namespace UnityEngine
 
 		// ---- instantiate ----
 
-		internal static Object Clone(Object original, Transform parent)
+		internal static Object Clone(Object original)
 		{
 			if (original == null) return null;
 			GameObject src = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
@@ -327,16 +320,8 @@ namespace UnityEngine
 				if (kv.Key is Component) CopyFields(kv.Key, kv.Value, map);
 			copy.name = src.name + "(Clone)";
 			Transform t = copy.transform;
-			if (parent != null)
-			{
-				t.mParent = parent;
-				parent.mChildren.Add(t);
-			}
-			else
-			{
-				t.position = src.transform.position;
-				t.WorldRotation = src.transform.WorldRotation;
-			}
+			t.position = src.transform.position;
+			t.WorldRotation = src.transform.WorldRotation;
 			if (copy.IsLive && copy.activeInHierarchy) Activate(copy);
 			return map[original];
 		}

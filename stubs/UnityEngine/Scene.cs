@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's scene manager (UnityEngine.SceneManagement): scenes are builders the host added with Engine.AddScene.
+// Stand-in for the Unity engine's scene manager (UnityEngine.SceneManagement): a loaded scene is built by the host's builder (Engine.AddScene), else blank.
 using System;
 
 namespace UnityEngine.SceneManagement
@@ -8,7 +8,7 @@ namespace UnityEngine.SceneManagement
 		public string name { get; internal set; }
 	}
 
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{

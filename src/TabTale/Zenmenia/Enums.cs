@@ -16,7 +16,6 @@ namespace TabTale.Zenmenia
 		Dressup_Shoes,
 		Clinic_Gown,
 		HairSalon_Hair,
-		Nail_Polish,
 		Spa_Steam,
 		Spa_Mask,
 		Spa_NoseStrip,

@@ -86,20 +86,20 @@ namespace TabTale.Zenmenia
 
 		/// <summary>
 		/// Turns the character about its vertical axis to face the camera (the main camera when none
-		/// is given), then calls onFinished.
+		/// is given), then calls pOnFinished.
 		/// </summary>
-		public void MakeCharacterFaceToCamera(Transform cameraTrans = null, Action onFinished = null)
+		public void MakeCharacterFaceToCamera(Transform pCameraTrans = null, Action pOnFinished = null)
 		{
-			if (cameraTrans == null && Camera.main != null)
-				cameraTrans = Camera.main.transform;
-			if (cameraTrans != null)
+			if (pCameraTrans == null && Camera.main != null)
+				pCameraTrans = Camera.main.transform;
+			if (pCameraTrans != null)
 			{
-				Vector3 lTarget = cameraTrans.position;
+				Vector3 lTarget = pCameraTrans.position;
 				lTarget.y = transform.position.y;
 				transform.LookAt(lTarget);
 			}
-			if (onFinished != null)
-				onFinished();
+			if (pOnFinished != null)
+				pOnFinished();
 		}
 
 		public int GetDressScore()

@@ -174,7 +174,7 @@ namespace TabTale.Zenmenia
 		private bool mHasPhone;
 		private PhoneMsgType mCurMsg = PhoneMsgType.FirstPlay;
 
-		// Play areas left for the map (unlocked ones, once each) since the rate-us prompt was due.
+		// Play areas left for the map (unlocked ones, once each) since the last rate-us prompt.
 		public List<GameSceneId> RateusSceneList = new List<GameSceneId>();
 
 		public bool canShowRateUs
@@ -480,15 +480,14 @@ namespace TabTale.Zenmenia
 		public bool IsTeachStep;
 		public float ScreenUIFactor;
 
-		// Set by the show while it replays a recorded dance, and to the current beat while it plays.
+		// Whether a recorded dance is replaying, and the current beat; the effect views read them.
 		public bool isPlayingRecord;
 		public int curTimeIndex;
 		public RecordVideoData curRecordVideoData = new RecordVideoData();
 		public List<string> listRecordDanceEffect = new List<string>();
 
-		// The routine the player designs: move indices in order, with their icons.
+		// The routine the player designs: move indices in order.
 		public List<int> listDanceSkill = new List<int>();
-		public List<Texture2D> listDanceSkillIcon = new List<Texture2D>();
 
 		// The move list takes the bottom quarter of the screen; a move dropped above it joins the
 		// routine.
@@ -510,23 +509,22 @@ namespace TabTale.Zenmenia
 			mIsPaused = pIsPause;
 		}
 
-		public void CheckDanceListItemInitDis(Camera uiCamera, Transform target, Texture2D texture, int animIndex, bool isAdvanced)
+		public void CheckDanceListItemInitDis(Camera pUiCamera, Transform pTarget, Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
 		{
-			Vector3 lScreenPos = uiCamera.WorldToScreenPoint(target.position);
+			Vector3 lScreenPos = pUiCamera.WorldToScreenPoint(pTarget.position);
 			if (lScreenPos.y < Screen.height * DanceListTop)
 				return;
-			AddDanceSkill(texture, animIndex, isAdvanced);
+			AddDanceSkill(pAnimIndex, pIsAdvanced);
 		}
 
-		public void CheckDanceListItemInitDisByPress(Transform target, Texture2D texture, int animIndex, bool isAdvanced)
+		public void CheckDanceListItemInitDisByPress(Transform pTarget, Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
 		{
-			AddDanceSkill(texture, animIndex, isAdvanced);
+			AddDanceSkill(pAnimIndex, pIsAdvanced);
 		}
 
-		private void AddDanceSkill(Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
+		private void AddDanceSkill(int pAnimIndex, bool pIsAdvanced)
 		{
 			listDanceSkill.Add(pAnimIndex);
-			listDanceSkillIcon.Add(pTexture);
 			mDanceRoutineScore += pIsAdvanced ? AdvancedDanceMoveScore : DanceMoveScore;
 		}
 

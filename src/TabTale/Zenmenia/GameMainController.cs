@@ -1,6 +1,5 @@
 using System;
 using strange.extensions.signal.impl;
-using TabTale.Publishing;
 using UnityEngine;
 
 namespace TabTale.Zenmenia
@@ -20,13 +19,6 @@ namespace TabTale.Zenmenia
 		[Inject]
 		public InventoryStateModel inventoryStateModel { get; set; }
 
-		// A closed interstitial starts the pause before the next one.
-		[Inject]
-		public LocationClosedSignal locationClosedSignal
-		{
-			set { value.AddListener(OnLocationClosed); }
-		}
-
 		public bool isCanDrag = true;
 		// Cleared while a scene transition runs.
 		public bool SceneTranstionFinished = true;
@@ -35,21 +27,15 @@ namespace TabTale.Zenmenia
 		// Whether the pointer is on a UI element, as the event system reports it (set by the host).
 		public bool IsUGUITouched;
 		public Signal<GameSceneId> SceneEndSignl = new Signal<GameSceneId>();
+		// Whether a scene transition may show an interstitial; the transition still checks the
+		// target scene, a ready ad and the no-ads purchase.
+		public bool shouldShowInsterstitial = true;
 
-		// Play areas whose return to the map makes the rate-us prompt due (with GameData's flag).
-		private const int RateusSceneCount = 2;
-		// Game seconds between two interstitials.
-		private const float InterstitialPause = 30f;
-		private float mLastInterstitialTime = -1f;
-
+		// Due when GameData's flag is set and the player has come back to the map from an
+		// unlocked play area since the last prompt.
 		public bool canShowRateus
 		{
-			get { return gameData.isCanShowRateUs && gameData.RateusSceneList.Count >= RateusSceneCount; }
-		}
-
-		public bool shouldShowInsterstitial
-		{
-			get { return mLastInterstitialTime < 0f || Time.time - mLastInterstitialTime >= InterstitialPause; }
+			get { return gameData.isCanShowRateUs && gameData.RateusSceneList.Count > 0; }
 		}
 
 		// Game time at which the daily wait ends: the next local midnight, counted from start.
@@ -88,12 +74,6 @@ namespace TabTale.Zenmenia
 		private bool IsBought(GameProductId pId)
 		{
 			return inventoryStateModel.HasItem(gameData.GetProductBundleIdentifier(pId));
-		}
-
-		private void OnLocationClosed(LocationResult pResult)
-		{
-			if (pResult.location == ApplicationLocation.Interstitial || pResult.location == ApplicationLocation.SceneTransitions)
-				mLastInterstitialTime = Time.time;
 		}
 	}
 }

@@ -31,25 +31,25 @@ namespace TabTale.Zenmenia
 
 		#region Analytics
 
-		public void LogEvent(string eventName, string paramName = null, string paramValue = null)
+		public void LogEvent(string pEventName, string pParamName = null, string pParamValue = null)
 		{
 			Dictionary<string, string> lParams = null;
-			if (paramName != null)
+			if (pParamName != null)
 			{
 				lParams = new Dictionary<string, string>();
-				lParams[paramName] = paramValue;
+				lParams[pParamName] = pParamValue;
 			}
-			AnalyticsSink.LogEvent(eventName, lParams);
+			AnalyticsSink.LogEvent(pEventName, lParams);
 		}
 
-		public void LogStartEvent(string eventName)
+		public void LogStartEvent(string pEventName)
 		{
-			AnalyticsSink.LogEvent(eventName, null, true);
+			AnalyticsSink.LogEvent(pEventName, null, true);
 		}
 
-		public void LogEndEvent(string eventName)
+		public void LogEndEvent(string pEventName)
 		{
-			AnalyticsSink.EndTimedEvent(eventName);
+			AnalyticsSink.EndTimedEvent(pEventName);
 		}
 
 		// A timed event per scene and lock state, e.g. "Spa_duration_locked".
@@ -63,48 +63,48 @@ namespace TabTale.Zenmenia
 			return pIsLocked ? "locked" : "unlocked";
 		}
 
-		public void StartCurSceneDurationFlurry(GameSceneId id, bool isLocked)
+		public void StartCurSceneDurationFlurry(GameSceneId pId, bool pIsLocked)
 		{
-			LogStartEvent(SceneDurationEvent(id, isLocked));
+			LogStartEvent(SceneDurationEvent(pId, pIsLocked));
 		}
 
 		// The scene was unlocked while the player was in it: the locked duration ends, the
 		// unlocked one starts.
-		public void ChangeCurSceneDurationFlurry(GameSceneId id)
+		public void ChangeCurSceneDurationFlurry(GameSceneId pId)
 		{
-			LogEndEvent(SceneDurationEvent(id, true));
-			LogStartEvent(SceneDurationEvent(id, false));
+			LogEndEvent(SceneDurationEvent(pId, true));
+			LogStartEvent(SceneDurationEvent(pId, false));
 		}
 
-		public void EndCurSceneDurationFlurry(GameSceneId id, bool isLocked)
+		public void EndCurSceneDurationFlurry(GameSceneId pId, bool pIsLocked)
 		{
-			LogEndEvent(SceneDurationEvent(id, isLocked));
+			LogEndEvent(SceneDurationEvent(pId, pIsLocked));
 		}
 
-		public void SceneEntryFlurry(GameSceneId id, bool isLocked)
+		public void SceneEntryFlurry(GameSceneId pId, bool pIsLocked)
 		{
-			LogEvent(id + "_Entry", "Status", LockName(isLocked));
+			LogEvent(pId + "_Entry", "Status", LockName(pIsLocked));
 		}
 
-		// Names and values pair by index; needSceneId adds the current scene.
-		public void CommonButtonClickRecord(string eventName, string[] paramNames, string[] paramValues, bool needSceneId)
+		// Names and values pair by index; pNeedSceneId adds the current scene.
+		public void CommonButtonClickRecord(string pEventName, string[] pParamNames, string[] pParamValues, bool pNeedSceneId)
 		{
 			Dictionary<string, string> lParams = new Dictionary<string, string>();
-			for (int i = 0; i < paramNames.Length; i++)
-				lParams[paramNames[i]] = paramValues[i];
-			if (needSceneId)
+			for (int i = 0; i < pParamNames.Length; i++)
+				lParams[pParamNames[i]] = pParamValues[i];
+			if (pNeedSceneId)
 				lParams["Scene"] = gameData.currentSceneId.ToString();
-			AnalyticsSink.LogEvent(eventName, lParams);
+			AnalyticsSink.LogEvent(pEventName, lParams);
 		}
 
-		public void ButtonRvAvailableRecord(AssetCategoryType type, int index)
+		public void ButtonRvAvailableRecord(AssetCategoryType pType, int pIndex)
 		{
-			RvButtonRecord("RV_Button_Available", type, index);
+			RvButtonRecord("RV_Button_Available", pType, pIndex);
 		}
 
-		public void ButtonRvClickedRecord(AssetCategoryType type, int index)
+		public void ButtonRvClickedRecord(AssetCategoryType pType, int pIndex)
 		{
-			RvButtonRecord("RV_Button_Clicked", type, index);
+			RvButtonRecord("RV_Button_Clicked", pType, pIndex);
 		}
 
 		private void RvButtonRecord(string pEventName, AssetCategoryType pType, int pIndex)
@@ -120,28 +120,28 @@ namespace TabTale.Zenmenia
 		#region Textures
 
 		// The renderer is not rebuilt here, so the capture has the size asked and blank pixels.
-		public Texture2D TakeCameraScreenCapture(Camera camera, int width, int height)
+		public Texture2D TakeCameraScreenCapture(Camera pCamera, int pWidth, int pHeight)
 		{
-			Texture2D lTexture = new Texture2D(width, height, TextureFormat.ARGB32, false);
-			lTexture.name = camera.name + " capture";
+			Texture2D lTexture = new Texture2D(pWidth, pHeight, TextureFormat.ARGB32, false);
+			lTexture.name = pCamera.name + " capture";
 			return lTexture;
 		}
 
-		public string GetTexturePersistentDataPath(string path)
+		public string GetTexturePersistentDataPath(string pPath)
 		{
-			return Path.Combine(Application.persistentDataPath, path);
+			return Path.Combine(Application.persistentDataPath, pPath);
 		}
 
 		// The file holds the width and height, then each pixel's r, g, b, a as floats.
-		public void SaveTextureToPersistentDataPath(Texture2D texture, string path)
+		public void SaveTextureToPersistentDataPath(Texture2D pTexture, string pPath)
 		{
-			string lFile = GetTexturePersistentDataPath(path);
+			string lFile = GetTexturePersistentDataPath(pPath);
 			Directory.CreateDirectory(Path.GetDirectoryName(lFile));
 			using (BinaryWriter lWriter = new BinaryWriter(File.Create(lFile)))
 			{
-				lWriter.Write(texture.width);
-				lWriter.Write(texture.height);
-				foreach (Color lColor in texture.GetPixels())
+				lWriter.Write(pTexture.width);
+				lWriter.Write(pTexture.height);
+				foreach (Color lColor in pTexture.GetPixels())
 				{
 					lWriter.Write(lColor.r);
 					lWriter.Write(lColor.g);
@@ -151,17 +151,17 @@ namespace TabTale.Zenmenia
 			}
 		}
 
-		// Reads a file written by SaveTextureToPersistentDataPath (path as GetTexturePersistentDataPath
+		// Reads a file written by SaveTextureToPersistentDataPath (a path as GetTexturePersistentDataPath
 		// names it); the callback gets null when there is no such file.
-		public IEnumerator ProcessDownloadImage(string path, Action<Texture2D> onFinished)
+		public IEnumerator ProcessDownloadImage(string pPath, Action<Texture2D> pOnFinished)
 		{
-			if (!File.Exists(path))
+			if (!File.Exists(pPath))
 			{
-				onFinished(null);
+				pOnFinished(null);
 				yield break;
 			}
 			Texture2D lTexture;
-			using (BinaryReader lReader = new BinaryReader(File.OpenRead(path)))
+			using (BinaryReader lReader = new BinaryReader(File.OpenRead(pPath)))
 			{
 				int lWidth = lReader.ReadInt32();
 				int lHeight = lReader.ReadInt32();
@@ -172,7 +172,7 @@ namespace TabTale.Zenmenia
 				lTexture.SetPixels(lPixels);
 				lTexture.Apply();
 			}
-			onFinished(lTexture);
+			pOnFinished(lTexture);
 		}
 
 		#endregion
