@@ -95,21 +95,13 @@ namespace TabTale.Zenmenia
 	}
 
 	/// <summary>
-	/// The saved boy: his type (None before one is saved) and the asset ids he wears.
+	/// The saved boy: the same record, read back as the boy's type.
 	/// </summary>
-	public class BoyCharacterRecordData
+	public class BoyCharacterRecordData : CharacterRecordData
 	{
-		public GameCharacterTypes characterType = GameCharacterTypes.None;
-		public List<string> clothesList = new List<string>();
-
 		public GameCharacterTypes GetRecordBoyCharacterType()
 		{
 			return characterType;
-		}
-
-		public List<string> GetRecordClothesList()
-		{
-			return clothesList;
 		}
 	}
 }
