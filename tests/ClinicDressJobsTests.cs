@@ -204,19 +204,20 @@ public class ClinicDressJobsTests
         Assert.Equal(new Vector3(-1.44f, 15.81f, 37.25f), cam.localPosition);
         Assert.Equal(Vector3.zero, root.localPosition);
 
-        // A tap on the shoes (placed apart from the other parts) opens the shoes' items once.
+        // A tap on the shoes (placed apart from the other parts) opens the shoes' items; a second tap on them, once open, does not.
         Transform shoes = ch.Find("dressup_shoes_item_001");
         shoes.localPosition = new Vector3(0, -0.8f, 0);
-        Vector3 at = cam.GetComponent<Camera>().WorldToScreenPoint(shoes.position);
-        Kit.Get<TapGestureSignal>().Dispatch(new TapGesture { Position = at });
-        Engine.Run(1.2f);
-        Kit.Get<TapGestureSignal>().Dispatch(new TapGesture { Position = at });
+        var camera = cam.GetComponent<Camera>();
+        Kit.Get<TapGestureSignal>().Dispatch(new TapGesture { Position = camera.WorldToScreenPoint(shoes.position) });
+        Engine.Run(2.2f);                                           // the framing tween ends, and so does the standby clip
+        Kit.Get<TapGestureSignal>().Dispatch(new TapGesture { Position = camera.WorldToScreenPoint(shoes.position) });
         Assert.Equal(new[] { "Dressup_Shoes" }, items);
         Assert.Equal(new Vector3(-0.4f, 15.81f, 25f), cam.localPosition);
         Assert.Equal(new Vector3(0, 5.5f, 0), root.localPosition);
 
-        Kit.Get<DressAniPlaySignal>().Dispatch("Dressup_Top");
         var anim = ch.GetComponent<Animation>();
+        Assert.False(anim.isPlaying);
+        Kit.Get<DressAniPlaySignal>().Dispatch("Dressup_Top");
         Assert.Contains(new[] { "basic_standby", "cloth_manyi", "cloth_bumanyi" }, n => anim.IsPlaying(n));
 
         // Leaving: the picture is taken while the next scene loads.

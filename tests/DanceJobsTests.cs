@@ -19,6 +19,8 @@ public class DanceJobsTests
         Kit.Boot();
         gd = Kit.Get<GameData>();
         rec = Kit.Get<GameRecordStateModel>();
+        // The audio effects share one static "playing" flag; a new game starts with it clear, whatever an earlier test left.
+        typeof(PlayDanceAudioEffectView).GetField("isPlaying", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     static void Set(object o, string field, object v)
@@ -92,9 +94,13 @@ public class DanceJobsTests
         Assert.NotNull(GameObject.Find("MiniStorePrefab(Clone)"));
         Assert.Empty(gd.listDanceSkill);
 
-        Unibiller.RecordPurchase(gd.GetProductBundleIdentifier(GameProductId.DanceAccess));
-        Kit.Get<RequestUpdatePriceSignal>().Dispatch();
-        Assert.False(move.mLockekObj.activeSelf);
+        foreach (var product in new[] { GameProductId.UltimateDance, GameProductId.DanceAccess })
+        {
+            Unibiller.clearTransactions();
+            Unibiller.RecordPurchase(gd.GetProductBundleIdentifier(product));
+            Kit.Get<RequestUpdatePriceSignal>().Dispatch();
+            Assert.False(move.mLockekObj.activeSelf);
+        }
         Tap(move);
         Assert.Equal(new[] { 3 }, gd.listDanceSkill);
     }
@@ -197,6 +203,8 @@ public class DanceJobsTests
         Assert.False(panel.chooseBg.activeSelf);
         Assert.Equal(400f, panel.transform.localPosition.x);
 
+        gd.curDanceCategorySelectSignal.Dispatch(DanceStep.PlayDance, "UIPrefabs/Show/Stage_A");   // the perform panel's pick
+        Assert.Equal(0, panel.transform.childCount);
         gd.curDanceCategorySelectSignal.Dispatch(DanceStep.DesignStage, "UIPrefabs/Show/Stage_A");
         Engine.Run(0.3f);
         var a = panel.transform.Find("Stage_A(Clone)");
@@ -239,6 +247,8 @@ public class DanceJobsTests
         Assert.Equal(400f, panel.transform.localPosition.x, 2);
         Assert.Equal(-60f, pause.transform.localPosition.x, 2);
 
+        gd.curDanceCategorySelectSignal.Dispatch(DanceStep.DesignStage, "UIPrefabs/Show/Show_Items_Particles");   // the stage panel's pick
+        Assert.Equal(0, panel.transform.childCount);
         rec.showTimes = 1;
         rec.ShowTeachStep = 1;
         step.Dispatch(DanceStep.PlayDance);
@@ -287,7 +297,7 @@ public class DanceJobsTests
         Assert.Equal(Vector3.zero, shadow.transform.localScale);
         Assert.False(ps.isPlaying);
         gd.curTimeIndex = 12;
-        foreach (var n in new[] { "Sparkle", "Music_1", "Shadow_1" })
+        foreach (var n in new[] { "Sparkle", "Music_1", "Shadow_1", "Sparkle", "Music_1" })   // repeats while playing are ignored
             gd.curDanceItemSelectSignal.Dispatch(DanceStep.PlayDance, n);
         Assert.True(ps.isPlaying);
         Assert.True(sparkle.GetComponentInChildren<AudioSource>().isPlaying);
@@ -330,7 +340,6 @@ public class DanceJobsTests
         gd.pauseGameSignal.Dispatch(false);
         Assert.True(audio.isPlaying);
         Assert.True(sparkle.GetComponentInChildren<AudioSource>().isPlaying);
-        Engine.Run(10.1f);
     }
 
     // The pick's guards: another step and a paused show are ignored; a sibling's pick hides a shown shadow.

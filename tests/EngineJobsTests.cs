@@ -82,12 +82,14 @@ public class EngineJobsTests
         Kit.Boot();
         var withPs = Kit.Make<GameParticleItemView>("fx", v => v.gameObject.AddComponent<ParticleSystem>().duration = 0.5f);
         var without = Kit.Make<GameParticleItemView>("plain");
+        GameObject fx = withPs.gameObject;
         Engine.Run(0.4f);
-        Assert.True(withPs != null);
+        Assert.True(fx != null);
         Engine.Run(0.3f);
-        Assert.True(withPs == null);
+        Assert.True(fx == null);
         Engine.Run(1f);
         Assert.True(without != null);
+        Assert.Empty(Kit.Errors());
     }
 
     [Fact]
@@ -95,19 +97,19 @@ public class EngineJobsTests
     {
         Kit.Boot();
         Sprite[] frames = { Spr(10), Spr(20), Spr(30) };
-        var view = Kit.Make<GameSpriteChangeView>("spr", v => { v.gameObject.AddComponent<Image>(); v.allSpr = frames; v.framesPerSecond = 8; });
+        var view = Kit.Make<GameSpriteChangeView>("spr", v => { v.gameObject.AddComponent<Image>(); v.allSpr = frames; v.framesPerSecond = 7; });
         for (int i = 1; i <= 3; i++) Engine.AddResource("Map/star" + i, Spr(i));
         var ani = Kit.Make<Animation>("ani", a => a.clip = Clip(0.2f));
         var map = Kit.Make<GameMapSpriteChangeView>("map", v =>
         {
             v.gameObject.AddComponent<Image>();
-            v.mPrefix = "Map/star"; v.initIndex = 1; v.maxIndex = 3; v.framesPerSecond = 8; v.time = 0.5f; v.ani = ani;
+            v.mPrefix = "Map/star"; v.initIndex = 1; v.maxIndex = 3; v.framesPerSecond = 7; v.time = 0.5f; v.ani = ani;
         });
         Image img = view.GetComponent<Image>(), mapImg = map.GetComponent<Image>();
         Assert.Equal("star1(Clone)", mapImg.sprite.name);
-        // 8 fps at 30 frames a second: changes on frames 4, 8 and 12.
-        int[] at = { 4, 8, 12 };
-        for (int f = 1, k = 0; f <= 12; f++)
+        // 7 fps at 30 frames a second: changes on frames 5, 9 and 13 (leftover time carries over).
+        int[] at = { 5, 9, 13 };
+        for (int f = 1, k = 0; f <= 13; f++)
         {
             Engine.Step();
             if (f == at[k]) k++;
@@ -116,7 +118,7 @@ public class EngineJobsTests
         }
         Assert.Equal(new Vector2(10, 10), ((RectTransform)img.transform).sizeDelta);
         Assert.Equal(new Vector2(1, 1), ((RectTransform)mapImg.transform).sizeDelta);
-        // First change at 0.133 s, so the Animation plays 0.5 s later, once.
+        // First change at 0.167 s, so the Animation plays 0.5 s later, once.
         Engine.Run(0.2f);
         Assert.False(ani.isPlaying);
         Engine.Run(0.1f);

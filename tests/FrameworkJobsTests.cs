@@ -45,17 +45,21 @@ public class FrameworkJobsTests
         int closed = 0; bool? buttons = null;
         Kit.Get<RateUsCloseSignal>().AddListener(() => closed++);
         Kit.Get<SetButtonStateSignal>().AddListener(b => buttons = b);
+        GameRecordStateModel record = Kit.Get<GameRecordStateModel>();
+        record.isFirstFlow = false;
+        Kit.Get<GameShowRateUsSignal>().Dispatch(); // the game data has not made it due
         Kit.Get<GameData>().canShowRateUs = true;
+        record.isFirstFlow = true;
         Kit.Get<GameShowRateUsSignal>().Dispatch(); // first-time flow: not yet
-        Assert.Equal(1, closed);
-        Kit.Get<GameRecordStateModel>().isFirstFlow = false;
+        Assert.Equal(2, closed);
+        record.isFirstFlow = false;
         Kit.Get<GameShowRateUsSignal>().Dispatch();
         Assert.True(Open("RateUsPrefab"));
         Assert.Equal(false, buttons);
-        Assert.Equal(1, closed);
+        Assert.Equal(2, closed);
         ((RateUsService)Kit.Get<IRateUsService>()).NeverShow = true;
         Kit.Get<GameShowRateUsSignal>().Dispatch();
-        Assert.Equal(2, closed);
+        Assert.Equal(3, closed);
     }
 
     [Fact]
@@ -98,6 +102,7 @@ public class FrameworkJobsTests
         Engine.Run(0.5f);
         view.prefabDisAppear();
         Engine.Run(0.3f);
+        Assert.InRange(view.transform.localScale.x, 0.1f, 0.9f);
         Assert.Equal(0, finished);
         Engine.Run(0.2f);
         Assert.Equal(1, finished);
@@ -144,6 +149,7 @@ public class FrameworkJobsTests
         back.RemoveListener(new Listener());
         Engine.PressKey(KeyCode.Escape);
         Engine.Step();
+        Engine.Step(); // no key this frame
         Assert.Equal(new[] { 0, 1, 0 }, new[] { first.presses, last.presses, gone.presses });
 
         Kit.Get<IModalityManager>().Add(new AppModalHandle("UIPrefabs/Common/Nothing", IModalMaskType.NonMasked), true);

@@ -111,7 +111,7 @@ public class MakeupSpaJobsTests
     }
 
     [Fact]
-    public void MakeupItem_BundleOrDesignUnlocks_OtherResultsIgnored_FreeTable()
+    public void MakeupItem_BundleOrDesignUnlocks_LateResultIgnored_FreeTable()
     {
         Scene();
         Kit.Get<GameRecordStateModel>().makeupSceneTimes = 1;
@@ -120,11 +120,9 @@ public class MakeupSpaJobsTests
         var lip = Item("makeup_lipstick_item_002"); var hair = Item("hairsalon_hair_item_003_1"); var blush = Item("makeup_blush_item_001");
         Assert.True(lip.mGetFreeObj.activeSelf);
         Assert.False(hair.mGetFreeObj.activeSelf || hair.mLockekObj.activeSelf);   // worn by a designed character
-        lip.OnPointerClick(new PointerEventData());
-        Kit.Get<RewardedAdResultSignal>().Dispatch(true, new GameElementData(GameElementType.Item, "makeup_blush_item_002"));
-        Kit.Get<RewardedAdResultSignal>().Dispatch(false, new GameElementData(GameElementType.Item, "makeup_lipstick_item_002"));
+        lip.OnPointerClick(new PointerEventData());           // an unpaid video ends the request
         Kit.Get<RewardedAdResultSignal>().Dispatch(true, new GameElementData(GameElementType.Item, "makeup_lipstick_item_002"));
-        Assert.True(lip.mGetFreeObj.activeSelf);              // another item's video, an unpaid one, then no request
+        Assert.True(lip.mGetFreeObj.activeSelf);              // a later paid result, with no request open, is ignored
         Unibiller.RecordPurchase(Kit.Get<GameData>().GetProductBundleIdentifier(GameProductId.AllItems));
         Kit.Get<RequestRefreshButtonRvSignal>().Dispatch();
         Assert.False(lip.mGetFreeObj.activeSelf || lip.mLockekObj.activeSelf);

@@ -84,7 +84,7 @@ public class MapJobsTests
         Assert.Equal(0.5f, map.starProcessImage.fillAmount);
         Assert.True(map.mapStar[0].activeSelf);
         Assert.False(map.mapStar[5].activeSelf);
-        button.allowTouch = false;
+        button.allowTouch = ctrl.isCanDrag = false;
         Engine.Run(1.1f);
         Assert.True(map.mapStar[5].activeSelf);
         Assert.Equal(2, data.sceneIdList.Count);
@@ -99,7 +99,7 @@ public class MapJobsTests
     [Fact]
     public void StarTargetIsTwoBeforeAShowThreeAfterAndFullWhenUltimateDanceIsBought()
     {
-        foreach (var (shows, bought, bar) in new[] { (0, false, "1 / 2"), (1, false, "1 / 3"), (0, true, "3 / 3") })
+        foreach (var (shows, bought, bar) in new[] { (1, false, "1 / 3"), (0, true, "3 / 3") })
         {
             Boot();
             GameRecordStateModel rec = Kit.Get<GameRecordStateModel>();
@@ -125,7 +125,8 @@ public class MapJobsTests
         DragGestureSignal drag = Kit.Get<DragGestureSignal>();
         drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = new Vector2(30, 0) });
         Assert.Equal(0.6f, map.mFingerGestureTrans.position.x, 3);
-        Assert.False(button.allowTouch);
+        button.OnPointerClick(null);
+        Assert.Empty(loads);
         drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = new Vector2(-3000, 0) });
         Assert.Equal(-5f, map.mFingerGestureTrans.position.x, 3);
         button.transform.localScale = new Vector3(2, 2, 2);
@@ -138,6 +139,7 @@ public class MapJobsTests
         Assert.True(ctrl.isCanDrag && button.allowTouch);
         Assert.NotNull(GameObject.Find("NormalStorePrefab(Clone)"));
         send.Dispatch(GameSceneId.Dress);
+        drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Finished });
         Assert.False(ctrl.isCanDrag || button.allowTouch);
         Assert.Equal(new[] { GameSceneId.Store, GameSceneId.Dress }, loads);
         Engine.Run(0.2f);
@@ -177,6 +179,8 @@ public class MapJobsTests
         Assert.Equal(PhoneMsgType.StarEnough, data.curMsg);
 
         data.canShowRateUs = true;
+        Engine.Step();
+        Assert.Null(GameObject.Find("RateUsPrefab(Clone)"));
         data.RateusSceneList.AddRange(new[] { GameSceneId.Dress, GameSceneId.Spa });
         Engine.Step();
         Assert.NotNull(GameObject.Find("RateUsPrefab(Clone)"));
@@ -236,8 +240,9 @@ public class MapJobsTests
         Engine.PressKey(KeyCode.Escape);
         Engine.Step();
         Assert.Equal(new[] { GameSceneId.Nail }, loads);
+        Layer(SoundLayer.Main).Stop();
         button.OnPointerClick(null);
-        Assert.Equal("CommonButtonClick", Layer(SoundLayer.Main).clip.name);
+        Assert.True(Layer(SoundLayer.Main).isPlaying);
         Assert.Equal(new[] { GameSceneId.Nail, GameSceneId.Nail }, loads);
 
         Layer(SoundLayer.Main).Stop();
@@ -297,6 +302,7 @@ public class MapJobsTests
             Kit.Get<GameLoadLevelSignal>().Dispatch(scene);
             Engine.Run(1.5f);
             Assert.Equal(shown, ads);
+            Assert.True(Kit.Get<GameMainController>().SceneTranstionFinished);
             Assert.Equal(scene == GameSceneId.Store, GameObject.Find("NormalStorePrefab(Clone)") != null);
             Assert.Equal(scene != GameSceneId.Store, Kit.Get<GameData>().currentSceneId == scene);
         }

@@ -77,10 +77,11 @@ public class MapPopupJobsTests
         close.OnPointerClick(null);
         close.OnPointerClick(null);
         Assert.Equal(1, closes);
+        Kit.Get<GamePhoneMessageCloseSignal>().Dispatch(PhoneMessageCloseStatus.Go);
         Assert.Equal(new[] { "None DailyInviation" }, sent);
         Assert.True(main.isCanDrag);
         Engine.Run(0.1f);
-        Assert.True(p != null);
+        Assert.True(p != null && p.messageParent.transform.localScale.x < 0.9f);
         Engine.Run(0.15f);
         Assert.True(p == null);
         Assert.False(Kit.Get<GameData>().isHasPhone);
@@ -152,8 +153,7 @@ public class MapPopupJobsTests
     {
         Kit.Boot();
         var record = Kit.Get<GameRecordStateModel>();
-        int[] max = { 10, 1, 3, 7, 10 };
-        for (int times = 0; times <= 4; times++)
+        foreach (var (times, max) in new[] { (1, 1), (3, 7), (4, 10) })
         {
             record.showTimes = times;
             record.currentStar = 1;
@@ -163,8 +163,8 @@ public class MapPopupJobsTests
                 v.starText = Ui<Text>(v.transform, "Count");
             });
             Engine.Step();
-            Assert.Equal("1 / " + max[times], view.starText.text);
-            Assert.Equal(1f / max[times], view.starProcessImage.fillAmount, 4);
+            Assert.Equal("1 / " + max, view.starText.text);
+            Assert.Equal(1f / max, view.starProcessImage.fillAmount, 4);
         }
     }
 

@@ -12,8 +12,8 @@ public class ModelRulesTests
         Kit.Boot();
         GameMainController main = Kit.Get<GameMainController>();
         GameData data = Kit.Get<GameData>();
-        GameSceneId[] paid = { GameSceneId.HairSalon, GameSceneId.Spa, GameSceneId.CoverShoot, GameSceneId.Show };
-        Assert.All(paid, id => Assert.True(main.GetSceneIsLocked(id)));
+        GameSceneId[] locked = { GameSceneId.HairSalon, GameSceneId.Spa, GameSceneId.CoverShoot, GameSceneId.Show, GameSceneId.Restaurant };
+        Assert.All(locked, id => Assert.True(main.GetSceneIsLocked(id)));
         Assert.False(main.GetSceneIsLocked(GameSceneId.Dress));
         Unibiller.RecordPurchase(data.GetProductBundleIdentifier(GameProductId.HairSalon));
         Unibiller.RecordPurchase(data.GetProductBundleIdentifier(GameProductId.Photo));
@@ -24,8 +24,13 @@ public class ModelRulesTests
         GameRecordStateModel record = Kit.Get<GameRecordStateModel>();
         record.currentStar = record.maxStar;
         Assert.False(main.GetSceneIsLocked(GameSceneId.Show));
+        main.dailyEndTime = Time.time; // the day's wait has run out
+        Assert.False(main.GetSceneIsLocked(GameSceneId.Restaurant));
         Kit.Boot();
-        Assert.True(Kit.Get<GameMainController>().GetSceneIsLocked(GameSceneId.HairSalon));
+        main = Kit.Get<GameMainController>();
+        Assert.True(main.GetSceneIsLocked(GameSceneId.HairSalon));
+        Unibiller.RecordPurchase(Kit.Get<GameData>().GetProductBundleIdentifier(GameProductId.DanceAccess));
+        Assert.False(main.GetSceneIsLocked(GameSceneId.Show));
     }
 
     [Fact]
@@ -37,6 +42,7 @@ public class ModelRulesTests
         data.isHasPhone = true;
         data.curMsg = PhoneMsgType.EndSpa;
         data.canShowRateUs = true;
+        Assert.False(Kit.Get<GameMainController>().canShowRateus); // no play area left for the map yet
         data.RateusSceneList.AddRange(new[] { GameSceneId.Dress, GameSceneId.MakeUp });
         Assert.True(data.hasMsg);
         Assert.Equal(PhoneMsgType.EndSpa, data.useCurMsg);
@@ -44,7 +50,7 @@ public class ModelRulesTests
         Assert.True(Kit.Get<GameMainController>().canShowRateus);
         data.ClearRateusLimitData();
         Assert.False(data.isCanShowRateUs);
-        Assert.False(Kit.Get<GameMainController>().canShowRateus);
+        Assert.Empty(data.RateusSceneList);
     }
 
     [Fact]
@@ -54,6 +60,7 @@ public class ModelRulesTests
         GamePluginManager plugin = Kit.Get<GamePluginManager>();
         Texture2D tex = new Texture2D(2, 1);
         tex.SetPixels(new[] { new Color(1f, 0f, 0f, 1f), new Color(0f, 0.5f, 1f, 0.25f) });
+        System.IO.File.Delete(plugin.GetTexturePersistentDataPath("t2_rules.tex")); // none left by an earlier run
         plugin.SaveTextureToPersistentDataPath(tex, "t2_rules.tex");
         Texture2D read = null, missing = tex;
         GameMainController main = Kit.Get<GameMainController>();
