@@ -176,6 +176,8 @@ public class ClinicDressJobsTests
         Assert.Equal(new[] { GameSceneId.Dress }, cats);
         Assert.Equal(GameSceneId.Nail, next.GetComponent<GameLoadLevelButtonView>().targetSceneId);
         Assert.Contains("Scene_Entry Map_Progress=0", AnalyticsSink.Events);
+        Assert.Contains("Dress_Entry Status=unlocked", AnalyticsSink.Events);
+        Assert.Contains("Dress_duration_unlocked [timed]", AnalyticsSink.Events);
         Engine.Run(0.2f);
         Assert.Equal(new[] { true, false }, delay);
 
