@@ -19,25 +19,26 @@ public class MapPopupJobsTests
 
     static T Ui<T>(Transform parent, string name) where T : Component { return Kit.Child(parent, name).AddComponent<T>(); }
 
-    // The phone popup for pType with one message (one button label) whose Go leads to pScene.
+    // The phone popup for pType with one message (one button label) whose Go leads to pScene, opened as the map
+    // does: the controller, its message list and its layouts are a Resources prefab that is instantiated.
     static GamePhoneMessageAutoCountoller OpenPhone(PhoneMsgType pType, GameSceneId pScene)
     {
         Kit.Get<GameData>().curMsg = pType;
-        return Kit.Make<GamePhoneMessageAutoCountoller>("Phone", p =>
-        {
-            p.messageParent = Kit.Child(p.transform, "Msg");
-            Transform a = Kit.Child(p.messageParent.transform, "LayoutA").transform;
-            Ui<Text>(a, "classcontenttext");
-            Ui<Text>(Kit.Child(Kit.Child(a, "Btn1").transform, "L").transform, "classbtntext");
-            Ui<Text>(Kit.Child(Kit.Child(a, "Btn2").transform, "L").transform, "classbtntext");
-            p.contentTransform = new[] { a, Kit.Child(p.messageParent.transform, "LayoutB").transform };
-            var item = new PhoneContentItem { contentLocalization = "1.1", btnLocalization = new[] { "go" }, btnSceneId = pScene };
-            p.content = new[] { new PhoneMsgContent { type = pType, trans = a, content = new[] { item } } };
-            Set(p, "m_head", new[] { Ui<Image>(p.transform, "Head") });
-            Set(p, "SenderSprite", new[] { new PhoneSenderSpriteMap { name = PhoneSenderName.Name5, sprite = Spr(64, 48) } });
-            Set(p, "BuildSprites", new[] { new MapBulidSpriteMap { id = GameSceneId.Show, sprite = Spr(9, 9) } });
-            Set(p, "m_BuildSprite", Ui<Image>(p.transform, "Build"));
-        });
+        var p = Kit.Prefab("PhoneMessage/MobileMessagePopup").AddComponent<GamePhoneMessageAutoCountoller>();
+        p.messageParent = Kit.Child(p.transform, "Msg");
+        Transform a = Kit.Child(p.messageParent.transform, "LayoutA").transform;
+        Ui<Text>(a, "classcontenttext");
+        Ui<Text>(Kit.Child(Kit.Child(a, "Btn1").transform, "L").transform, "classbtntext");
+        Ui<Text>(Kit.Child(Kit.Child(a, "Btn2").transform, "L").transform, "classbtntext");
+        p.contentTransform = new[] { a, Kit.Child(p.messageParent.transform, "LayoutB").transform };
+        var item = new PhoneContentItem { contentLocalization = "1.1", btnLocalization = new[] { "go" }, btnSceneId = pScene };
+        p.content = new[] { new PhoneMsgContent { type = pType, trans = a, content = new[] { item } } };
+        Set(p, "m_head", new[] { Ui<Image>(p.transform, "Head") });
+        Set(p, "SenderSprite", new[] { new PhoneSenderSpriteMap { name = PhoneSenderName.Name5, sprite = Spr(64, 48) } });
+        Set(p, "BuildSprites", new[] { new MapBulidSpriteMap { id = GameSceneId.Show, sprite = Spr(9, 9) } });
+        Set(p, "m_BuildSprite", Ui<Image>(p.transform, "Build"));
+        var clone = Object.Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
+        return clone.GetComponent<GamePhoneMessageAutoCountoller>();
     }
 
     static List<string> Record(GamePhoneMessageDestorySignal s)
@@ -63,7 +64,12 @@ public class MapPopupJobsTests
         Text[] texts = p.contentTransform[0].GetComponentsInChildren<Text>(true);
         Assert.Equal(GameLocalization.Get("txt_message_1.1"), texts[0].text);
         Assert.Equal(GameLocalization.Get("invitation_txt_go"), texts[1].text);
+        Assert.True(texts[1].transform.parent.parent.gameObject.activeSelf);
         Assert.False(texts[2].transform.parent.parent.gameObject.activeSelf);
+        // The prefab keeps both layouts and its texts stay unwritten.
+        var prefab = ((GameObject)Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))).GetComponent<GamePhoneMessageAutoCountoller>();
+        Assert.True(prefab.contentTransform[0] != null && prefab.contentTransform[1] != null);
+        Assert.All(prefab.GetComponentsInChildren<Text>(true), t => Assert.True(string.IsNullOrEmpty(t.text)));
         // DailyInviation comes from the player's boy (Nerd): Name5's portrait at its own size.
         Image head = p.transform.Find("Head").GetComponent<Image>();
         Assert.Equal(new Vector2(64, 48), ((RectTransform)head.transform).sizeDelta);

@@ -357,15 +357,15 @@ namespace UnityEngine
 		}
 
 		// Every instance field (private and base ones too) except the engine's own bookkeeping and delegates.
-		static void CopyFields(Object src, Object dst, Dictionary<Object, Object> map)
+		static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
 		{
-			for (Type t = src.GetType(); t != typeof(Object); t = t.BaseType)
+			for (Type t = src.GetType(); t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
 						f.SetValue(dst, Remap(f.GetValue(src), map));
 		}
 
-		// References into the cloned hierarchy point at the clones; arrays and lists are copied.
+		// References into the cloned hierarchy point at the clones; arrays, lists and the game's [Serializable] objects are copied.
 		static object Remap(object v, Dictionary<Object, Object> map)
 		{
 			Object o = v as Object;
@@ -382,6 +382,13 @@ namespace UnityEngine
 				IList n = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object e in (IList)v) n.Add(Remap(e, map));
 				return n;
+			}
+			Type st = v == null ? null : v.GetType();
+			if (st != null && st.IsClass && st.IsDefined(typeof(SerializableAttribute), false) && st.Assembly != typeof(object).Assembly && st.Assembly != typeof(Engine).Assembly)
+			{
+				object s = Activator.CreateInstance(st, true);
+				CopyFields(v, s, map);
+				return s;
 			}
 			return v;
 		}
