@@ -313,8 +313,22 @@ public class DanceJobsTests
         gd.curDanceItemSelectSignal.Dispatch(DanceStep.PlayDance, "Music_1");
         Assert.Equal(150, gd.EffectsScore);
         Assert.EndsWith("20,Music_1;", gd.curRecordVideoData.danceEffectData);
+        gd.curDanceItemSelectSignal.Dispatch(DanceStep.PlayDance, "Shadow_1");   // re-picked: shown a full work time more
         Engine.Run(3.1f);
+        Assert.Equal(Vector3.one, shadow.transform.localScale);
+        Engine.Run(5f);
         Assert.Equal(Vector3.zero, shadow.transform.localScale);
+
+        // Leaving mid-sound to the map and coming back: a new pick plays.
+        gd.curDanceItemSelectSignal.Dispatch(DanceStep.PlayDance, "Music_1");
+        Engine.Run(0.5f);
+        Kit.Prefab("UI Scene Transition");
+        Kit.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Map);
+        Engine.Run(2f);
+        Assert.True(music == null);
+        var again = Effect<PlayDanceAudioEffectView>("Music_1", 3f);
+        gd.curDanceItemSelectSignal.Dispatch(DanceStep.PlayDance, "Music_1");
+        Assert.True(again.GetComponentInChildren<AudioSource>().isPlaying);
         Assert.Empty(Kit.Errors());
     }
 

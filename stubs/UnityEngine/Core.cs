@@ -402,6 +402,10 @@ namespace UnityEngine
 
 		public void CancelInvoke() { Engine.sInvokes.RemoveAll(c => c.mOwner == this); }
 
+		public void CancelInvoke(string methodName) { Engine.sInvokes.RemoveAll(c => c.mOwner == this && c.mName == methodName); }
+
+		public bool IsInvoking(string methodName) { return Engine.sInvokes.Exists(c => c.mOwner == this && c.mName == methodName); }
+
 		public static void print(object message) { Debug.Log(message); }
 	}
 

@@ -40,6 +40,7 @@ namespace TabTale.Zenmenia
 
         protected override void OnUnRegister()
         {
+            if (IsInvoking("StopEffect")) StopEffect();
             CancelInvoke();
             gameData.curDanceItemSelectSignal.RemoveListener(ProcessDanceItemSelectEvent);
             gameData.pauseGameSignal.RemoveListener(PauseGameSignalEvent);

@@ -100,7 +100,8 @@ namespace TabTale.Zenmenia
                 this.gameData.curRecordVideoData.danceEffectData += recordDanceItemInfo;
             }
             InitFollowParent();
-            // The shadow hides again after its work time.
+            // The shadow hides again a full work time after its latest pick.
+            this.CancelInvoke("StopEffect");
             this.Invoke("StopEffect", this.workTime);
         }
 
