@@ -120,9 +120,14 @@ public class ClinicDressJobsTests
     public void ClinicWithoutMainCharacterWearsTheDefaultHair()
     {
         Kit.Boot();
-        MakeClinic();
+        var clinic = MakeClinic();
         Engine.Run(0.2f);
         Assert.NotNull(Stooge().Find("hairsalon_hair_item_002_1"));
+        // Left mid-treatment: the gone clinic's coroutines stop with it.
+        Kit.Get<ClinicPlayAniSignal>().Dispatch(GameClinicItemId.Injector);
+        Engine.Run(0.2f);
+        Object.Destroy(clinic.gameObject);
+        Engine.Run(3f);
         Assert.Empty(Kit.Errors());
     }
 
@@ -222,16 +227,24 @@ public class ClinicDressJobsTests
         Kit.Get<DressAniPlaySignal>().Dispatch("Dressup_Top");
         Assert.Contains(new[] { "basic_standby", "cloth_manyi", "cloth_bumanyi" }, n => anim.IsPlaying(n));
 
-        // Leaving: the picture is taken while the next scene loads.
+        // Leaving: the scene switch waits until the masked picture and the clothes record are saved.
+        var mask = (Texture2D)Resources.Load("brush/AvatarMask", typeof(Texture));
+        Color[] shape = mask.GetPixels();
+        shape[0] = Color.white;
+        mask.SetPixels(shape);
+        var record = Kit.Get<GameRecordStateModel>();
+        bool savedFirst = false;
+        Engine.AddScene("Nail", () => savedFirst = System.IO.File.Exists(picture) && record.GetCharacterRecordData.clothesList.Contains("dressup_shoes_item_001"));
         Kit.Prefab("UI Scene Transition");
         Kit.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Nail);
         Engine.Run(0.2f);
-        var record = Kit.Get<GameRecordStateModel>();
-        Assert.Contains("dressup_shoes_item_001", record.GetCharacterRecordData.clothesList);
+        Assert.True(savedFirst);
         Texture2D saved = null;
         var load = plugin.ProcessDownloadImage(picture, t => saved = t);
         while (load.MoveNext()) { }
         Assert.Equal(512, saved.width);
+        Assert.Equal(new[] { 1f, 0f }, new[] { saved.GetPixels()[0].a, saved.GetPixels()[1].a });
+        Assert.False(Kit.Get<GameMainController>().DelaySceneEndSignal);
         Assert.True(view == null);
         var data = Kit.Get<GameData>();
         Assert.Equal(new[] { GameSceneId.Dress }, data.sceneIdList);   // the first entry ended the first step

@@ -289,7 +289,7 @@ namespace UnityEngine
 				c.mGameObject.mDestroyed |= whole;
 				if (whole) sObjects.Remove(c.mGameObject);
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null) continue;
+				if ((object)mb == null) continue;
 				sBehaviours.Remove(mb);
 				StopAll(mb);
 				sInvokes.RemoveAll(k => k.mOwner == mb);

@@ -762,6 +762,7 @@ namespace TabTale.Zenmenia
 						pluginManager.SaveTextureToPersistentDataPath (newTex, pluginManager.characterAvatarImagePath);
 						// The cloth record is saved again here, after the avatar image.
 						dressController.SaveMainCharacterClothRecord ();
+						mainController.DelaySceneEndSignal = false;
 						yield return new WaitForEndOfFrame ();
 						Destroy (avatarCamera.gameObject);
 				}
@@ -775,6 +776,8 @@ namespace TabTale.Zenmenia
                 if (isEndHomeScene)
                     return;
                 isEndHomeScene = true;
+                // Holds the load command's scene switch until the picture and the record are saved.
+                mainController.DelaySceneEndSignal = true;
                 StartCoroutine(TakeCharacterAvatarImage());
             }
 		}

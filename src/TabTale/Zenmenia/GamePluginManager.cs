@@ -119,11 +119,14 @@ namespace TabTale.Zenmenia
 
 		#region Textures
 
-		// The renderer is not rebuilt here, so the capture has the size asked and blank pixels.
+		// The renderer is not rebuilt here, so the capture has the size asked and blank, opaque white pixels.
 		public Texture2D TakeCameraScreenCapture(Camera pCamera, int pWidth, int pHeight)
 		{
 			Texture2D lTexture = new Texture2D(pWidth, pHeight, TextureFormat.ARGB32, false);
 			lTexture.name = pCamera.name + " capture";
+			Color[] lPixels = new Color[pWidth * pHeight];
+			for (int i = 0; i < lPixels.Length; i++) lPixels[i] = Color.white;
+			lTexture.SetPixels(lPixels);
 			return lTexture;
 		}
 
