@@ -79,6 +79,7 @@ public class MakeupSpaJobsTests
 
         free.OnPointerClick(new PointerEventData());          // the worn item comes off
         Assert.Null(ch.GetDressupStatusRef(AssetCategoryType.MakeUp_Lipstick));
+        Assert.False(free.mSelectObj.activeSelf);
         locked.OnPointerClick(new PointerEventData());        // locked, no video: the mini store
         Assert.NotNull(GameObject.Find("MiniStorePrefab(Clone)"));
 
@@ -97,8 +98,12 @@ public class MakeupSpaJobsTests
         Kit.Get<RequestRefreshButtonRvSignal>().Dispatch();
         Assert.True(other.mLockekObj.activeSelf && !locked.mLockekObj.activeSelf);
 
-        locked.OnPointerClick(new PointerEventData());
-        locked.OnPointerClick(new PointerEventData());
+        foreach (bool on in new[] { true, false, true })     // on, off, on again: the mark follows each click
+        {
+            locked.OnPointerClick(new PointerEventData());
+            Assert.Equal(on, locked.mSelectObj.activeSelf);
+            Assert.Equal(on, ch.GetDressupStatusRef(AssetCategoryType.MakeUp_Lipstick) != null);
+        }
         Engine.Run(0.5f);
         Assert.Equal(new[] { "7x25" }, stars);                // RV table, second visit, paid once
         GameData gd = Kit.Get<GameData>();
@@ -111,7 +116,7 @@ public class MakeupSpaJobsTests
     }
 
     [Fact]
-    public void MakeupItem_BundleOrDesignUnlocks_LateResultIgnored_FreeTable()
+    public void MakeupItem_BundleUnlocks_DesignedOutfitStaysLocked_LateResultIgnored_FreeTable()
     {
         Scene();
         Kit.Get<GameRecordStateModel>().makeupSceneTimes = 1;
@@ -119,13 +124,13 @@ public class MakeupSpaJobsTests
         ((RewardedAds)Kit.Get<IRewardedAds>()).SetReady(true);
         var lip = Item("makeup_lipstick_item_002"); var hair = Item("hairsalon_hair_item_003_1"); var blush = Item("makeup_blush_item_001");
         Assert.True(lip.mGetFreeObj.activeSelf);
-        Assert.False(hair.mGetFreeObj.activeSelf || hair.mLockekObj.activeSelf);   // worn by a designed character
+        Assert.True(hair.mGetFreeObj.activeSelf);             // worn by a designed character, yet locked
         lip.OnPointerClick(new PointerEventData());           // an unpaid video ends the request
         Kit.Get<RewardedAdResultSignal>().Dispatch(true, new GameElementData(GameElementType.Item, "makeup_lipstick_item_002"));
         Assert.True(lip.mGetFreeObj.activeSelf);              // a later paid result, with no request open, is ignored
         Unibiller.RecordPurchase(Kit.Get<GameData>().GetProductBundleIdentifier(GameProductId.AllItems));
         Kit.Get<RequestRefreshButtonRvSignal>().Dispatch();
-        Assert.False(lip.mGetFreeObj.activeSelf || lip.mLockekObj.activeSelf);
+        Assert.False(lip.mGetFreeObj.activeSelf || lip.mLockekObj.activeSelf || hair.mGetFreeObj.activeSelf);
         hair.OnPointerClick(new PointerEventData());
         blush.OnPointerClick(new PointerEventData());
         Assert.Equal(new[] { "7x35", "5x35" }, stars);

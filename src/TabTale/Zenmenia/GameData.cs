@@ -253,15 +253,13 @@ namespace TabTale.Zenmenia
 			mRvGetButtonDatas.Add(pAssetId);
 		}
 
-		// An item of a designed character's outfit is free.
+		[Inject]
+		public ItemConfigModel itemConfigModel { get; set; }
+
+		// What a new main character wears by default is free.
 		public bool IsDefaultDress(string pAssetId)
 		{
-			foreach (CharacterDesign lDesign in Designs.Values)
-			{
-				if (Array.IndexOf(lDesign.outfit, pAssetId) >= 0)
-					return true;
-			}
-			return false;
+			return itemConfigModel.DefaultClothes.Contains(pAssetId);
 		}
 
 		// Camera framing per makeup category: local position and field of view.

@@ -141,6 +141,8 @@ namespace TabTale.Zenmenia
 			if(mIsSelect)
 			{
 				dressController.mCurCharacterController.RemoveClothByClothAssetData(makeupAssetData, false);
+				mIsSelect = false;
+				mSelectObj.SetActive(false);
 				return;
 			}
 			// Stars are paid only the first time an asset is worn; adding its id to changedDress
@@ -202,6 +204,7 @@ namespace TabTale.Zenmenia
 			Camera.main.fieldOfView = gameData.GetCategoryTypeCamView(makeupAssetData.targetCategoryType);
 			dressController.mCurCharacterController.MakeCharacterFaceToCamera(null, null);
 			dressController.mCurCharacterController.RequestNewClothByClothAssetData(makeupAssetData, false);
+			itemSelectSignal.Dispatch(makeupAssetData);
 		}
 
 		#region Functions
