@@ -22,7 +22,7 @@ namespace TabTale.Zenmenia
 		public bool isCanDrag = true;
 		// Cleared while a scene transition runs.
 		public bool SceneTranstionFinished = true;
-		// Set by a listener of SceneEndSignl to hold the scene switch until it clears it.
+		// Set by a scene that must finish work before it goes (the dress-up snapshot) to hold the scene switch until it clears it.
 		public bool DelaySceneEndSignal;
 		// Whether the pointer is on a UI element, as the event system reports it (set by the host).
 		public bool IsUGUITouched;
