@@ -243,7 +243,7 @@ public class ClinicDressJobsTests
         var load = plugin.ProcessDownloadImage(picture, t => saved = t);
         while (load.MoveNext()) { }
         Assert.Equal(512, saved.width);
-        Assert.Equal(new[] { 1f, 0f }, new[] { saved.GetPixels()[0].a, saved.GetPixels()[1].a });
+        Assert.Equal(new[] { 1f, 0f }, saved.GetPixels().Take(2).Select(c => c.a));
         Assert.False(Kit.Get<GameMainController>().DelaySceneEndSignal);
         Assert.True(view == null);
         var data = Kit.Get<GameData>();

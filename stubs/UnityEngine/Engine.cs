@@ -377,13 +377,13 @@ namespace UnityEngine
 				for (int i = 0; i < n.Length; i++) n.SetValue(Remap(n.GetValue(i), map), i);
 				return n;
 			}
-			if (v != null && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+			Type st = v == null ? null : v.GetType();
+			if (st != null && st.IsGenericType && st.GetGenericTypeDefinition() == typeof(List<>))
 			{
-				IList n = (IList)Activator.CreateInstance(v.GetType());
+				IList n = (IList)Activator.CreateInstance(st);
 				foreach (object e in (IList)v) n.Add(Remap(e, map));
 				return n;
 			}
-			Type st = v == null ? null : v.GetType();
 			if (st != null && st.IsClass && st.IsDefined(typeof(SerializableAttribute), false) && st.Assembly != typeof(object).Assembly && st.Assembly != typeof(Engine).Assembly)
 			{
 				object s = Activator.CreateInstance(st, true);
