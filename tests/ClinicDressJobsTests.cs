@@ -216,7 +216,9 @@ public class ClinicDressJobsTests
         shoes.localPosition = new Vector3(0, -0.8f, 0);
         var camera = cam.GetComponent<Camera>();
         Kit.Get<TapGestureSignal>().Dispatch(new TapGesture { Position = camera.WorldToScreenPoint(shoes.position) });
+        Mesh baked = shoes.GetComponent<MeshCollider>().sharedMesh;   // the tap's own collider goes with its mesh
         Engine.Run(2.2f);                                           // the framing tween ends, and so does the standby clip
+        Assert.True(baked == null);
         Kit.Get<TapGestureSignal>().Dispatch(new TapGesture { Position = camera.WorldToScreenPoint(shoes.position) });
         Assert.Equal(new[] { "Dressup_Shoes" }, items);
         Assert.Equal(new Vector3(-0.4f, 15.81f, 25f), cam.localPosition);

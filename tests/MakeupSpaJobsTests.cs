@@ -297,6 +297,9 @@ public class MakeupSpaJobsTests
         var record = Kit.Get<GameRecordStateModel>().GetCharacterRecordData;
         record.characterType = GameCharacterTypes.Girl2;
         record.clothesList = new List<string> { "model_basic_001_head_002", "dressup_top_item_002" };
+        var boyRecord = Kit.Get<GameRecordStateModel>().GetBoyCharacterRecordData;   // a saved boy does not dress the girl
+        boyRecord.characterType = GameCharacterTypes.Boy1;
+        boyRecord.clothesList = new List<string> { "dressup_top_item_003" };
         Kit.Get<GameDesignDressSignal>().Dispatch(GameCharacterTypes.Girl1, ch, true);
         Engine.Step();
         Assert.Equal(record.clothesList.OrderBy(n => n), parts());

@@ -84,7 +84,7 @@ public class MapJobsTests
         Assert.Equal(0.5f, map.starProcessImage.fillAmount);
         Assert.True(map.mapStar[0].activeSelf);
         Assert.False(map.mapStar[5].activeSelf);
-        button.allowTouch = ctrl.isCanDrag = false;
+        Assert.False(button.allowTouch || ctrl.isCanDrag);
         Engine.Run(1.1f);
         Assert.True(map.mapStar[5].activeSelf);
         Assert.Equal(2, data.sceneIdList.Count);
@@ -121,7 +121,7 @@ public class MapJobsTests
         List<GameSceneId> loads = Loads();
         GameLoadLevelMapButtonView button;
         GameImageMapSceneManager map = Map(out button);
-        Engine.Step();
+        Engine.Run(2.1f);   // input opens after the entry reveal
         DragGestureSignal drag = Kit.Get<DragGestureSignal>();
         drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = new Vector2(30, 0) });
         Assert.Equal(0.6f, map.mFingerGestureTrans.position.x, 3);
@@ -157,7 +157,7 @@ public class MapJobsTests
         List<GameSceneId> loads = Loads();
         GameLoadLevelMapButtonView button;
         GameImageMapSceneManager map = Map(out button);
-        Engine.Step();
+        Engine.Run(2.1f);   // input opens after the entry reveal
         GamePhoneMessageDestorySignal closed = Kit.Get<GamePhoneMessageDestorySignal>();
         closed.Dispatch(GameSceneId.Rank, PhoneMsgType.ShowRank);
         closed.Dispatch(GameSceneId.Video, PhoneMsgType.ShowRank);

@@ -137,6 +137,7 @@ public class MapPopupJobsTests
             v.starText = Ui<Text>(v.transform, "Count");
             v.mapStar = starPrefab;
             v.createPos = Kit.Child(v.transform, "Create").transform;
+            v.createPos.position = new Vector3(1, 1, 0);
         });
         Engine.Step();
 
@@ -145,11 +146,14 @@ public class MapPopupJobsTests
         Assert.Equal(1f, view.starProcessImage.fillAmount);
         Assert.Equal("3 / 3", view.starText.text);
         Transform star = view.createPos.GetChild(0);
+        Vector3 landed = Vector3.zero;
+        Kit.Get<MapStarFlyFinishSignal>().AddListener(() => landed = star.position);
         Engine.Run(0.9f);
         Assert.Equal(0, data.lastStarCount);
         Engine.Run(0.2f);
         Assert.Equal(1, data.lastStarCount);
         Assert.Equal(1, finished);
+        Assert.Equal(target.position, landed);
         Assert.True(star == null);
         Assert.Empty(Kit.Errors());
     }

@@ -91,6 +91,9 @@ public class StartTests
         Kit.Get<ShowOrHideMoreAppsSignal>().Dispatch(false);
         Engine.Run(0.6f);
         Assert.Equal(view.hidePosVec, view.transform.localPosition);
+        Kit.Get<ShowOrHideMoreAppsSignal>().Dispatch(true);
+        Engine.Run(0.6f);
+        Assert.Equal(view.showPosVec, view.transform.localPosition);
         view.OnClick();
         Assert.Equal(1, shelf);
         Assert.Contains(Kit.Get<SoundManager>().GetComponentsInChildren<AudioSource>(), a => a.isPlaying);

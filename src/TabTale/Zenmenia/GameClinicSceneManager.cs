@@ -240,7 +240,7 @@ namespace TabTale.Zenmenia
 			}
 
 			// A muted main layer stops any sound already playing instead of starting a new one.
-			if (soundManager.IsLayerMuted(SoundLayer.Main) && audioSource.isPlaying)
+			if (soundManager.IsLayerMuted(SoundLayer.Main))
 			{
 				audioSource.Stop();
 				return;
@@ -509,7 +509,10 @@ namespace TabTale.Zenmenia
 					charaterAnimator.SetBool("IsPlayAin",true);
 				}
 
-				StartCoroutine("PlayIdleAnima");
+				if (itemCompleteCount != GameGenerateItemValue.Count)
+				{
+					StartCoroutine("PlayIdleAnima");
+				}
 			}
 		}
 

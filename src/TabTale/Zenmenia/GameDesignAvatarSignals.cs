@@ -45,17 +45,17 @@ namespace TabTale.Zenmenia
             Retain();
 	        string [] clothingConfigList = gameData.GameDesignDressInfos(characterType);
 
-            // Both saved records are checked in turn. When both hold a character, the boy record's
-            // clothes win because it is read last.
+            // The saved record of the character's own kind is read: the girl record for a girl,
+            // the boy record for a boy.
             if(isRecordData)
             {
-                if(recordStateModel.GetCharacterRecordData.GetRecordCharacterType() != GameCharacterTypes.None)
+                if(characterType < GameCharacterTypes.Boy1 && recordStateModel.GetCharacterRecordData.GetRecordCharacterType() != GameCharacterTypes.None)
                 {
                     clothingConfigList = recordStateModel.GetCharacterRecordData.GetRecordClothesList().ToArray();
                     gameData.curRole = recordStateModel.GetCharacterRecordData.GetRecordCharacterType();
                 }
 
-                if(recordStateModel.GetBoyCharacterRecordData.GetRecordBoyCharacterType() != GameCharacterTypes.None)
+                if(characterType >= GameCharacterTypes.Boy1 && recordStateModel.GetBoyCharacterRecordData.GetRecordBoyCharacterType() != GameCharacterTypes.None)
                 {
                     clothingConfigList = recordStateModel.GetBoyCharacterRecordData.GetRecordClothesList().ToArray();
                     gameData.curBoyRole = recordStateModel.GetBoyCharacterRecordData.GetRecordBoyCharacterType();

@@ -464,6 +464,7 @@ namespace TabTale.Zenmenia
 								Debug.LogWarning ("null !");
 						}
 						foreach (var skinMesh in bakedMeshColliders) {
+								Destroy (skinMesh.sharedMesh);
 								Destroy (skinMesh);
 						}
 						if (obj != null) {

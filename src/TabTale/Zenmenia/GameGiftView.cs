@@ -380,12 +380,12 @@ namespace TabTale.Zenmenia
 		void CheckIsUpdate ()
 		{
 			// When fans pass the upper bound, the first ScoreList entry above the fans becomes the
-			// new upper bound and its index becomes the level. With 2500 fans the bound becomes
-			// 5150 and the level becomes 3. Only one step is taken per call.
+			// new upper bound, the entry below it the lower bound, and its index the level. With
+			// 2500 fans the band becomes 2400..5150 and the level becomes 3.
 			if (recordStateModel.fansValue >= recordStateModel.currentLevelPoint) {
 				for (int i = 0; i < ScoreList.Count; i++) {
 					if (recordStateModel.fansValue < (int)ScoreList [i]) {
-						recordStateModel.lastLevelPoint = recordStateModel.currentLevelPoint;
+						recordStateModel.lastLevelPoint = (int)ScoreList [i - 1];
 						recordStateModel.currentLevelPoint = (int)ScoreList [i];
 
 						recordStateModel.lastLevel = recordStateModel.levelValue;

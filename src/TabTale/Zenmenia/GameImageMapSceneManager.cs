@@ -217,8 +217,8 @@ namespace TabTale.Zenmenia
 			// Horizontal offset between the two top-left markers; its absolute value is the scroll
 			// half-range on either side of recordPos.
 			dis = imageTopLeft.transform.position.x - topLeft.transform.position.x;
-			SetButtonState(true);
-			mainCtrl.isCanDrag = true;
+			SetButtonState(false);
+			mainCtrl.isCanDrag = false;
 			InitFingerGensture ();
 			// Starts the map at the left limit, the same point MapEnterMove resets to before its
 			// slide.
@@ -466,6 +466,7 @@ namespace TabTale.Zenmenia
 
 		void PhoneControl(GameSceneId gameSceneID, PhoneMsgType msgType)
 		{
+			HasMsg = false;
 			// The pop-up reports None when closed without Go; CoverPage stands for that below.
 			if(gameSceneID == GameSceneId.None) gameSceneID = GameSceneId.CoverPage;
 			switch(msgType)

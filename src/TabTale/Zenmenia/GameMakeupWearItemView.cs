@@ -113,6 +113,7 @@ namespace TabTale.Zenmenia
 			resultIconSignal.RemoveListener(InitIcon);
 			itemSelectSignal.RemoveListener(ItemButtonSelectedEvent);
 			refreshRvSignal.RemoveListener(InitLoackStatus);
+			rewardAdResultSignal.RemoveListener(RewardResultEvent);
 
 			base.OnUnRegister();
 		}

@@ -81,6 +81,8 @@ namespace TabTale.Zenmenia
 				mSprite = GetComponent<UnityEngine.UI.Image>().sprite; 
 
 			mIndex = 0;
+			foreach (Sprite lOld in mList)
+				Destroy(lOld);
 			mList.Clear(); 
 			// Shows the sprite with suffix 1 at once, independent of initIndex.
 			GetComponent<UnityEngine.UI.Image>().sprite= Instantiate(Resources.Load(mPrefix + (mIndex+1).ToString(), typeof(Sprite))) as Sprite;
@@ -89,7 +91,8 @@ namespace TabTale.Zenmenia
 			// null entry.
 			for(int i = initIndex; i <= maxIndex; ++i)
 			{
-				mList.Add(Instantiate(Resources.Load(mPrefix + i.ToString(), typeof(Sprite))) as Sprite);
+				Object lFrame = Resources.Load(mPrefix + i.ToString(), typeof(Sprite));
+				mList.Add(lFrame != null ? Instantiate(lFrame) as Sprite : null);
 			}
 		}
 	}

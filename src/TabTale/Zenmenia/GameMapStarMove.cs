@@ -36,7 +36,7 @@ namespace TabTale.Zenmenia
 		{
 			// Waits 0.2 seconds, then flies for 0.8 seconds before counting the star.
 			yield return new WaitForSeconds(0.2f);
-			LeanTween.moveLocal(gameObject,targetPos.position,0.8f);
+			LeanTween.move(gameObject,targetPos.position,0.8f);
 			LeanTween.scale(gameObject,Vector3.one * 0.9f,0.8f);
 			yield return new WaitForSeconds(0.8f);
 			soundManager.PlaySound(CustomSoundMapping.Map.MapStarFlyToMapButton, SoundLayer.Main);

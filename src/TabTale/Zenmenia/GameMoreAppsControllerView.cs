@@ -91,7 +91,7 @@ public class GameMoreAppsControllerView : GameView,IPointerDownHandler,IPointerU
 		{
 			checkTime = Time.time + 1f;
 			// Once ready, hideIfNotReady stays false, so polling stops and a later show request
-			// does not slide the button in again.
+			// slides the button in at once.
 			hideIfNotReady = !locationManager.IsReady(ApplicationLocation.MoreApps);
             if (!hideIfNotReady) {
                 LeanTween.moveLocal(mTargetTransform.gameObject, showPosVec, 0.5f).setEase(LeanTweenType.easeOutElastic);
@@ -107,6 +107,8 @@ public class GameMoreAppsControllerView : GameView,IPointerDownHandler,IPointerU
         if (pIsShow)
         {
             mIsNeedShow = true;
+            if (!hideIfNotReady)
+                LeanTween.moveLocal(mTargetTransform.gameObject, showPosVec, 0.5f).setEase(LeanTweenType.easeOutElastic);
         }
         else
         {

@@ -97,7 +97,8 @@ namespace TabTale.Zenmenia
 				// Converts the tool's ray point from UI-camera screen space into the particle
 				// camera's world, using targetWorldPosZ as the screen depth so the effect sits in
 				// front of that camera.
-				Vector3 targetPos = uiCamera.WorldToScreenPoint(this.transform.TransformPoint(this.toolRayPos)) + Vector3.forward * targetWorldPosZ;
+				Vector3 targetPos = uiCamera.WorldToScreenPoint(this.transform.TransformPoint(this.toolRayPos));
+				targetPos.z = targetWorldPosZ;
 				Vector3 worldPos = particleCamera.ScreenToWorldPoint (targetPos);
 				targetParticleEffect.transform.position = worldPos;
 

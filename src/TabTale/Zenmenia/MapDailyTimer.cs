@@ -35,7 +35,9 @@ namespace TabTale.Zenmenia
                 yield return new WaitForSeconds(1.0f);
                 remainingTime = mainCtrl.dailyRemaining;
             }
-            // Reached once time runs out or Restaurant unlocks.
+            // Reached once time runs out or Restaurant unlocks; a destroyed view has no markers left.
+            if (this == null)
+                yield break;
             for (int i = 0; i < trans.Length; i++)
             {
                 trans[i].gameObject.SetActive(false);
