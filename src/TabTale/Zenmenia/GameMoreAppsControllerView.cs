@@ -90,8 +90,8 @@ public class GameMoreAppsControllerView : GameView,IPointerDownHandler,IPointerU
         if (mIsNeedShow && hideIfNotReady && checkTime < Time.time)
 		{
 			checkTime = Time.time + 1f;
-			// Once ready, hideIfNotReady stays false, so polling stops and a later show request
-			// slides the button in at once.
+			// Once ready, hideIfNotReady turns false and polling stops until a later show request
+			// starts it again.
 			hideIfNotReady = !locationManager.IsReady(ApplicationLocation.MoreApps);
             if (!hideIfNotReady) {
                 LeanTween.moveLocal(mTargetTransform.gameObject, showPosVec, 0.5f).setEase(LeanTweenType.easeOutElastic);
@@ -107,8 +107,7 @@ public class GameMoreAppsControllerView : GameView,IPointerDownHandler,IPointerU
         if (pIsShow)
         {
             mIsNeedShow = true;
-            if (!hideIfNotReady)
-                LeanTween.moveLocal(mTargetTransform.gameObject, showPosVec, 0.5f).setEase(LeanTweenType.easeOutElastic);
+            hideIfNotReady = true;
         }
         else
         {
