@@ -26,6 +26,10 @@ namespace TabTale.Zenmenia
 		[Inject]
 		public GameRecordStateModel recordStateModel { get; set; }
 
+		// Only the default clothes are read here (IsDefaultDress).
+		[Inject]
+		public ItemConfigModel itemConfigModel { get; set; }
+
 		// Stars generated in a scene add to that scene's value (the makeup, nail and school scores).
 		[Inject]
 		public GenerateStarSingal generateStarSignal
@@ -252,9 +256,6 @@ namespace TabTale.Zenmenia
 		{
 			mRvGetButtonDatas.Add(pAssetId);
 		}
-
-		[Inject]
-		public ItemConfigModel itemConfigModel { get; set; }
 
 		// What a new main character wears by default is free.
 		public bool IsDefaultDress(string pAssetId)
