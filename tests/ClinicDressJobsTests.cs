@@ -6,7 +6,7 @@ using TabTale.Zenmenia;
 using TabTale.Publishing;
 using Xunit;
 
-// Clinic and dress-up scenes (issue 11, first two jobs).
+// Clinic and dress-up scenes.
 public class ClinicDressJobsTests
 {
     static AnimationClip Clip(string name, float length) { return new AnimationClip { name = name, length = length }; }

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using TabTale.Zenmenia;
 using Xunit;
 
-// The dance show's jobs (issue 12): move buttons, stage and perform panels, effects, roses, replay step.
+// The dance show: move buttons, stage and perform panels, effects, roses, replay step.
 public class DanceJobsTests
 {
     GameData gd;

@@ -9,7 +9,7 @@ using TabTale.Publishing;
 using TabTale.Zenmenia;
 using Xunit;
 
-// Makeup item buttons, spa tools and the designed-look commands (issue 11).
+// Makeup item buttons, spa tools and the designed-look commands.
 public class MakeupSpaJobsTests
 {
     static GameObject Obj(string name, string tag, Vector3 pos)
