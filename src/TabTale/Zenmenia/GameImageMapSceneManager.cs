@@ -67,7 +67,7 @@ namespace TabTale.Zenmenia
 			dragGestureSignal.AddListener(ProcessDragGesture);
 			destorySignal.AddListener(PhoneControl);
 			phoneMessageSignal.AddListener(CreatePhoneMessage);
-			sendIdSignal.AddListener(GetSceneId);
+			sendIdSignal.AddListener(LoadSceneById);
 			starFinish.AddListener(AddStarCount);
 			closeRankAndVideoSignal.AddListener(CloseRankAndVideo);
 			// Map duration tracking starts flagged by whether the map scene is locked, so the
@@ -111,7 +111,7 @@ namespace TabTale.Zenmenia
 
 			setButtonStateSignal.RemoveListener(SetButtonState);
 			closeRankAndVideoSignal.RemoveListener(CloseRankAndVideo);
-			sendIdSignal.RemoveListener(GetSceneId);
+			sendIdSignal.RemoveListener(LoadSceneById);
 			dragGestureSignal.RemoveListener(ProcessDragGesture);
 			destorySignal.RemoveListener(PhoneControl);
 			phoneMessageSignal.RemoveListener(CreatePhoneMessage);
@@ -119,9 +119,9 @@ namespace TabTale.Zenmenia
 			nameButtonSignal.RemoveListener(ProcessBackButtonEvent);
 			// The pop-up is parented under this view's anchor, and it is destroyed here together
 			// with it.
-			if(pObj!=null)
+			if(phoneMessagePopup!=null)
 			{
-				Destroy(pObj);
+				Destroy(phoneMessagePopup);
 			}
 			base.OnUnRegister ();
         }
@@ -157,7 +157,7 @@ namespace TabTale.Zenmenia
 
 		private bool buttonState;
 
-		private GameObject pObj;
+		private GameObject phoneMessagePopup;
 		
 		public Image starProcessImage;
 		
@@ -517,7 +517,7 @@ namespace TabTale.Zenmenia
 						
 		}
 
-		void GetSceneId(GameSceneId gameId)
+		void LoadSceneById(GameSceneId gameId)
 		{
 			mainCtrl.isCanDrag = false;
 			SetButtonState(false);
@@ -545,10 +545,10 @@ namespace TabTale.Zenmenia
 		void CreatePhoneMessage()
 		{
 			HasMsg = true;
-			pObj =  Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup",typeof(GameObject))) as GameObject;
-			pObj.transform.SetParent(archor);
-			pObj.transform.localScale = Vector3.one;
-			pObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+			phoneMessagePopup =  Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup",typeof(GameObject))) as GameObject;
+			phoneMessagePopup.transform.SetParent(archor);
+			phoneMessagePopup.transform.localScale = Vector3.one;
+			phoneMessagePopup.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
 		}
 
 		/// <summary>
@@ -612,17 +612,17 @@ namespace TabTale.Zenmenia
 			// The short delay lets the previous pop-up finish its destroy before the follow-up
 			// message is created.
 			yield return new WaitForSeconds(0.2f);
-			pObj =  Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup",typeof(GameObject))) as GameObject;
-			pObj.transform.SetParent(archor);
-			pObj.transform.localScale = Vector3.one;
-			pObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+			phoneMessagePopup =  Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup",typeof(GameObject))) as GameObject;
+			phoneMessagePopup.transform.SetParent(archor);
+			phoneMessagePopup.transform.localScale = Vector3.one;
+			phoneMessagePopup.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
 			mainCtrl.isCanDrag = false;
 		}
 
 		/// <summary>
 		/// Maps button names to actions; unknown or null names are ignored.
 		/// </summary>
-		private static readonly Dictionary<String, int> Map = new Dictionary<String, int>(2)
+		private static readonly Dictionary<String, int> ButtonEventActions = new Dictionary<String, int>(2)
 				{
 					{"MapBackButtonEvent", 0},
 					{"VideoExit", 1},
@@ -635,7 +635,7 @@ namespace TabTale.Zenmenia
 				return;
 			}
 			int executeType;
-			if (pButtonName != null && Map.TryGetValue(pButtonName, out executeType))
+			if (pButtonName != null && ButtonEventActions.TryGetValue(pButtonName, out executeType))
 			{
 				switch(executeType){
 				case 0:

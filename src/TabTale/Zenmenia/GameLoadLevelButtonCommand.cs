@@ -55,7 +55,7 @@ namespace TabTale.Zenmenia
             }
 
             // first checking whether the previous scene transition has finished
-            if (!(mainCtrl as GameMainController).SceneTranstionFinished)
+            if (!mainCtrl.SceneTranstionFinished)
             {
                 return;
             }
@@ -64,7 +64,7 @@ namespace TabTale.Zenmenia
             // any path that never gets there leaks it.
             Retain();
 
-            delaySignal.AddListener(OnFinishedLoadSignalEvent);
+            delaySignal.AddListener(OnDelayLoadLevelSignalEvent);
             // The previous id must be saved before the current one is overwritten, because the map
             // check and the CoverPage ad rule read lastSceneId.
             mData.lastSceneId = mData.currentSceneId;
@@ -225,21 +225,21 @@ namespace TabTale.Zenmenia
         {
             // Listeners are removed before release so this command's handlers are not called
             // again.
-            delaySignal.RemoveListener(OnFinishedLoadSignalEvent);
+            delaySignal.RemoveListener(OnDelayLoadLevelSignalEvent);
             interstitialAdResultSignal.RemoveListener(OnInterstitialAdResutl);
 
             fishedSignal.Dispatch();
 
-            (mainCtrl as GameMainController).SceneTranstionFinished = true;
+            mainCtrl.SceneTranstionFinished = true;
 
             lockMaskSignal.Dispatch(true);
 
             Release();
         }
 
-        private void OnFinishedLoadSignalEvent(bool pResult)
+        private void OnDelayLoadLevelSignalEvent(bool pDelay)
         {
-            delayLoadLevel = pResult;
+            delayLoadLevel = pDelay;
         }
 
         private void AddPhoneMessage()

@@ -34,11 +34,11 @@ namespace TabTale.Zenmenia
 		{
 			base.OnRegister();
 			canClick = false;
-			canClickButtonSignal.AddListener(ForbidTouchSingleCallBack);
+			canClickButtonSignal.AddListener(CanClickButtonCallBack);
 		}
 		protected override void OnUnRegister()
 		{
-			canClickButtonSignal.RemoveListener(ForbidTouchSingleCallBack);
+			canClickButtonSignal.RemoveListener(CanClickButtonCallBack);
 			base.OnUnRegister();
 		}
 		public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
@@ -58,7 +58,7 @@ namespace TabTale.Zenmenia
 		}
 
 
-		private void ForbidTouchSingleCallBack()
+		private void CanClickButtonCallBack()
 		{
 			canClick = true;
 		}

@@ -190,11 +190,11 @@ namespace TabTale.Zenmenia
 			startShowEffect = true;
 			// The blinking begins after 4 seconds, then the alpha toggles every 0.5 seconds. Color
 			// alpha is 0 to 1, so 255 shows up as fully opaque.
-			float timeDuration = Time.time + 4f;
+			float nextBlinkTime = Time.time + 4f;
 			bool colorStatus = false;
 			while(startShowEffect && !stopShowEffect){
-				if (timeDuration < Time.time) {
-					timeDuration = Time.time + 0.5f;
+				if (nextBlinkTime < Time.time) {
+					nextBlinkTime = Time.time + 0.5f;
 					Color pColor = selfImage.color;
 					pColor.a = !colorStatus ? 0 : 255;
 					selfImage.color = pColor;

@@ -65,14 +65,14 @@ namespace TabTale.Zenmenia
         private IEnumerator StartPlayRoseEffect()
         {
             this.isEffectShow = true;
-            float pTime = 0;
+            float nextRoseTime = 0;
             while (this.isEffectShow)
             {
-                if (pTime < Time.time)
+                if (nextRoseTime < Time.time)
                 {
                     // The next rose is due 0.1 to 0.5 seconds later, which gives about 2 to 10
                     // roses a second.
-                    pTime = Time.time + UnityEngine.Random.Range(0.1f, 0.5f);
+                    nextRoseTime = Time.time + UnityEngine.Random.Range(0.1f, 0.5f);
                     CreateRose();
                     
                 }
