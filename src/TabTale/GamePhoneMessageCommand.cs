@@ -2,8 +2,6 @@ using strange.extensions.command.impl;
 using UnityEngine;
 
 namespace TabTale {
-	using strange.extensions.command.impl;
-	using UnityEngine;
 	/// <summary>
 	/// Execute does nothing, so running this command has no effect; the prefab path is not used by
 	/// the code here.

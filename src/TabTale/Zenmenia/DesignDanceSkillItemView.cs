@@ -326,7 +326,6 @@ namespace TabTale.Zenmenia
 
         private void SetScrollData(PointerEventData eventData)
         {
-            float scrollData = eventData.delta.x / Screen.width * uiCanvasScalerWith / (uiGridWith - uiCanvasScalerWith);
         }
 
         private void InitUiData()

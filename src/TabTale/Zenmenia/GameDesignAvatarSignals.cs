@@ -261,9 +261,7 @@ namespace TabTale.Zenmenia
         /// </summary>
         public Texture GetTexture(string pPath)
         {
-            Texture tTextsure  =  Resources.Load<Texture>(pPath);
-
-            return tTextsure;
+            return Resources.Load<Texture>(pPath);
         }
     }
 

@@ -401,8 +401,7 @@ namespace TabTale.Zenmenia
 						// origin z of 10, a direction z of -0.5 and pZ = 0 give a distance of 20
 						// along the ray.
 						var lD = (pZ - lRay.origin.z) / lRay.direction.z;
-						var lWorld = lRay.GetPoint (lD);
-						return lWorld;
+						return lRay.GetPoint (lD);
 				}
 
 				private void ProcessTapGesture (TapGesture pTapGesture)
@@ -417,7 +416,6 @@ namespace TabTale.Zenmenia
 						mCharacterTrans.localScale = Vector3.one;
 						var bakedMeshColliders = new List<MeshCollider> ();
 						foreach (var skinName in dressController.mCurCharacterController.GetDressupSkinedMeshRendersDic) {
-								var name = skinName.Key;
 								var skins = skinName.Value;
 								foreach (var skin in skins) {
 										if (skin == null)
@@ -445,7 +443,7 @@ namespace TabTale.Zenmenia
 						}
 						mCharacterTrans.localScale = originScale;
 						var characterCapsuleCollider = mCharacterTrans.GetComponent<CapsuleCollider> ();
-						var temp = characterCapsuleCollider.enabled;
+						var capsuleWasEnabled = characterCapsuleCollider.enabled;
 						// The capsule around the character is switched off for the raycast so that
 						// the ray can reach the cloth colliders inside it. Its previous state is
 						// restored afterwards.
@@ -456,7 +454,7 @@ namespace TabTale.Zenmenia
 						if (Physics.Raycast (ray, out hit, 10000, mMainCamera.cullingMask)) {
 								obj = hit.transform.gameObject;
 						}
-						characterCapsuleCollider.enabled = temp;
+						characterCapsuleCollider.enabled = capsuleWasEnabled;
 						
 						if (obj != null) {
 								Debug.LogWarning ("Tapped Object : " + obj.name);

@@ -329,7 +329,6 @@ namespace TabTale.Zenmenia
 		{
 			yield return new WaitForSeconds (1.6f);
 			float value = 0.0f ;
-			float tempValue = 0.0f;
 			float averageValue = 0.0f;
 			if (gameData.CurSceneScore > 600) {
 				averageValue = 10.0f;

@@ -232,10 +232,9 @@ namespace TabTale.Zenmenia
 			// it.
 			if(pData.targetAssetId != makeupAssetData.targetAssetId)
 				return;
-			var sprite = new Sprite();
 			var texture = pData.targetIcons[0];
 			// The sprite covers the whole first icon texture with a bottom-left pivot.
-			sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
+			var sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
 			mTargetImage.sprite = sprite;
 			mTargetImage.SetNativeSize();
 			InitButtonSelectStatus();

@@ -29,11 +29,9 @@ namespace TabTale.Zenmenia
 
 		private void ComputeStar()
 		{
-			int num = recordStateModel.showTimes ;
-
 			// The bar's maximum grows with showTimes: 1, 3, 7, then 10 from the fourth show on,
 			// including 0 or negative values.
-			switch (num)
+			switch (recordStateModel.showTimes)
 			{
 				case 1:
 					recordStateModel.maxStar = 1;

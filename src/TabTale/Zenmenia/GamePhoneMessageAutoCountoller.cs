@@ -344,8 +344,7 @@ namespace TabTale.Zenmenia{
 			int btnNumber = 0;
 			for (int i = 0; i < texts.Length; i++) {
 				if (texts [i].name == "classcontenttext") { 
-					string tCoLText = GameLocalization.Get (tContent);
-					texts [i].text = tCoLText;
+					texts [i].text = GameLocalization.Get (tContent);
 				}
 				if (texts [i].name == "classbtntext") {
 					if (pItem.btnLocalization.Length > btnNumber) {
@@ -469,38 +468,37 @@ namespace TabTale.Zenmenia{
 			}
 		}
 		private void PhoneFlurryWhichMessage(string pEvent, string pValKey){
-			string tContent = pEvent;
-			string tFlurryDangerscenes = string.Empty;
+			string tFlurryMessageName = string.Empty;
 			switch (pValKey) {
 			case "0.1":
-				tFlurryDangerscenes = "First_Time_Flow";
+				tFlurryMessageName = "First_Time_Flow";
 				break;
 			case "0.2":
-				tFlurryDangerscenes = "First_Time_Flow_Go_To_Boutique";
+				tFlurryMessageName = "First_Time_Flow_Go_To_Boutique";
 				break;
 			case "0.3":
-				tFlurryDangerscenes = "First_Time_Flow_Go_To_Show";
+				tFlurryMessageName = "First_Time_Flow_Go_To_Show";
 				break;
 			case "0.4":
 				break;
 			case "1.1":
-				tFlurryDangerscenes = "Invitation_Go_To_show";
+				tFlurryMessageName = "Invitation_Go_To_show";
 				break;
 			case "1.2":
-				tFlurryDangerscenes = "Invitation_Go_To_show";
+				tFlurryMessageName = "Invitation_Go_To_show";
 				break;
 			case "1.3":
 				break;
 			case "1.4":
 				break;
 			case "2.1":
-				tFlurryDangerscenes = "Show_Win_Thank_You_for_Attending";
+				tFlurryMessageName = "Show_Win_Thank_You_for_Attending";
 				break;
 			case "2.2":
-				tFlurryDangerscenes = "Show_Win_Thank_You_for_Attending";
+				tFlurryMessageName = "Show_Win_Thank_You_for_Attending";
 				break;
 			case "2.3":
-				tFlurryDangerscenes = "Show_Win_Thank_You_for_Attending";
+				tFlurryMessageName = "Show_Win_Thank_You_for_Attending";
 				break;
 			case "2.6":
 				break;
@@ -509,13 +507,13 @@ namespace TabTale.Zenmenia{
 			case "2.8":
 				break;
 			case "2.9":
-				tFlurryDangerscenes = "Show_Win_Go_To_Spa";
+				tFlurryMessageName = "Show_Win_Go_To_Spa";
 				break;
 			case "3.1":
-				tFlurryDangerscenes = "You_Can_Do_Better_Go_To_Boutique";
+				tFlurryMessageName = "You_Can_Do_Better_Go_To_Boutique";
 				break;
 			case "3.2":
-				tFlurryDangerscenes = "You_Can_Do_Better_Go_To_Make_up";
+				tFlurryMessageName = "You_Can_Do_Better_Go_To_Make_up";
 				break;
 			case "3.3":
 				break;
@@ -528,76 +526,76 @@ namespace TabTale.Zenmenia{
 			case "3.7":
 				break;
 			case "4.1":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "4.2":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "4.3":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "4.5":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "4.4":
-				tFlurryDangerscenes = "Invitation_Go_To_Make_up";
+				tFlurryMessageName = "Invitation_Go_To_Make_up";
 				break;
 			case "4.6":
 				break;
 			case "4.9":
 				break;
 			case "4.7":
-				tFlurryDangerscenes = "Invitation_Go_To_Spa";
+				tFlurryMessageName = "Invitation_Go_To_Spa";
 				break;
 			case "4.8":
-				tFlurryDangerscenes = "Invitation_Go_To_Cover_Shoot";
+				tFlurryMessageName = "Invitation_Go_To_Cover_Shoot";
 				break;
 			case "5.1":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "5.2":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "5.3":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "5.4":
-				tFlurryDangerscenes = "Invitation_Go_To_Photo_Booth";
+				tFlurryMessageName = "Invitation_Go_To_Photo_Booth";
 				break;
 			case "5.5":
 				break;
 			case "6.1":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "6.2":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "6.3":
-				tFlurryDangerscenes = "Thank_You_for_Attending";
+				tFlurryMessageName = "Thank_You_for_Attending";
 				break;
 			case "6.4":
 				break;
 			case "6.5":
 				break;
 			case "7.1":
-				tFlurryDangerscenes = "Invitation_Go_To_Boutique";
+				tFlurryMessageName = "Invitation_Go_To_Boutique";
 				break;
 			case "7.2":
-				tFlurryDangerscenes = "Invitation_Go_To_Boutique";
+				tFlurryMessageName = "Invitation_Go_To_Boutique";
 				break;
 			case "7.3":
-				tFlurryDangerscenes = "Invitation_Go_To_Make_up";
+				tFlurryMessageName = "Invitation_Go_To_Make_up";
 				break;
 			case "7.5":
-				tFlurryDangerscenes = "Invitation_Go_To_Spa";
+				tFlurryMessageName = "Invitation_Go_To_Spa";
 				break;
 			case "7.4":
-				tFlurryDangerscenes = "Invitation_Go_To_show";
+				tFlurryMessageName = "Invitation_Go_To_show";
 				break;
 			case "7.6":
 				break;
 			case "8.1":
-				tFlurryDangerscenes = "Empty";
+				tFlurryMessageName = "Empty";
 				break;
 			default:
 				break;

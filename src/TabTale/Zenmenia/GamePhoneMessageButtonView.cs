@@ -3,9 +3,6 @@ using UnityEngine.EventSystems;
 using strange.extensions.mediation.impl;
 
 namespace TabTale.Zenmenia{
-	using UnityEngine;
-	using UnityEngine.EventSystems;
-	using strange.extensions.mediation.impl;
 
 	/// <summary>
 	/// Phone pop-up button: sends its btnStatus on the close signal and plays press-scale feedback.

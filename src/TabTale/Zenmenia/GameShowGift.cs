@@ -67,19 +67,14 @@ namespace TabTale.Zenmenia
             // makes Find return null and throws here.
             if (sceneID == GameSceneId.Show)
             {
-                IModalHandle modal = null;
-                modal = modalityManager.Add(new AppModalHandle("UIPrefabs/Common/GiftDance", IModalMaskType.NonMasked), true);
+                IModalHandle modal = modalityManager.Add(new AppModalHandle("UIPrefabs/Common/GiftDance", IModalMaskType.NonMasked), true);
                 // The gift is placed at StarPrefab's x and y, so StarPrefab must be set before a
                 // gift request arrives.
                 modal.Parent.transform.Find("GiftDance(Clone)/Gift/Gift").localPosition = new Vector3(StarPrefab.transform.localPosition.x, StarPrefab.transform.localPosition.y, 0f);
             }
             else
             {
-                IModalHandle modal = null;
-
-
-
-                modal = modalityManager.Add(new AppModalHandle("UIPrefabs/Common/Gift", IModalMaskType.NonMasked), true);
+                IModalHandle modal = modalityManager.Add(new AppModalHandle("UIPrefabs/Common/Gift", IModalMaskType.NonMasked), true);
                 modal.Parent.transform.Find("Gift(Clone)/Gift/Gift").localPosition = new Vector3(StarPrefab.transform.localPosition.x, StarPrefab.transform.localPosition.y, 0f);
             }
 

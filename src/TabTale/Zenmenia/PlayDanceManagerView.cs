@@ -162,7 +162,7 @@ namespace TabTale.Zenmenia
                 yield break;
             }
 
-            targetItemsParent = (GameObject)Instantiate(pResPrefab);
+            targetItemsParent = Instantiate(pResPrefab);
             if (targetItemsParent == null)
             {
                 Debug.LogError("Prefab is not exit ! path : " + pName);
